@@ -763,7 +763,7 @@ public class MonoBattleUI : MonoBehaviour {
 		));
 	}
 
-	public void playTutorial(int index, CCCallFunc callback) {
+	public void playTutorial(int index, CCCallFunc callback = null) {
 		tutorialRootWidget.gameObject.SetActive(true);
 		isTutorialTouch = false;
 		tutorialRootWidget.alpha = 0f;

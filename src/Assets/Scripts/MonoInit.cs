@@ -36,7 +36,7 @@ public class MonoInit : MonoBehaviour {
 
 	void Update()
 	{
-		if( isShowingLogo && fullscreenTouch.getState() == GTouch.STATE_DOWN )
+		if( isShowingLogo && fullscreenTouch.getState() == GTouch.TOUCH_PRESS )
 		{
 			closeLogo();
 		}

@@ -40,8 +40,8 @@ public class MonoVolume : MonoBehaviour
 
 		if( state == STATE_NONE )
 		{
-			if( barRangeTouch.getState() == GTouch.STATE_DOWN ||
-			   barRangeTouch.getState() == GTouch.STATE_DRAG )
+			if( barRangeTouch.getState() == GTouch.TOUCH_PRESS ||
+			   barRangeTouch.getState() == GTouch.TOUCH_DRAG )
 			{
 				state = STATE_DRAG;
 			}
@@ -49,8 +49,8 @@ public class MonoVolume : MonoBehaviour
 		
 		if( state == STATE_DRAG )
 		{
-			if( fullscreenTouch.getState() == GTouch.STATE_DOWN ||
-			   fullscreenTouch.getState() == GTouch.STATE_DRAG )
+			if( fullscreenTouch.getState() == GTouch.TOUCH_PRESS ||
+			   fullscreenTouch.getState() == GTouch.TOUCH_DRAG )
 			{
 				Vector3 worldPos = fullscreenTouch.getPointerInWorld(0);
 				if( focusWidget.transform.parent != null )

@@ -1,0 +1,6 @@
+public partial class GMenuList
+{
+    public interface IDataItem
+    {
+    }
+}
