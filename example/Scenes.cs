@@ -9,11 +9,36 @@ namespace ElementalCraft.Host
 		public static void Register()
 		{
 			Host.scenes["Init"] = BuildInit;
+			Host.scenes["Load"] = BuildLoad;
 		}
 
+		// a popup window with its mask, content, message, buttons and checkbox
+		public static MonoPopup Popup(Transform parent)
+		{
+			MonoPopup popup = Host.Fill(Host.Child<MonoPopup>(parent, "Popup"));
+			return popup;
+		}
+
+		// Boot: the logo on a white background, a fullscreen touch to skip it, the sign-in prompt
 		public static void BuildInit()
 		{
 			Host.MainCamera();
+			MonoInit init = new GameObject("Init").AddComponent<MonoInit>();
+			init.popupWindow = Popup(init.transform);
+			Host.Fill(init);
+			init.whiteBGSprite.name = "Logo";
+			Host.Touch(init.fullscreenTouch.gameObject, Screen.width, Screen.height).name = "Fullscreen";
+			EventDelegate onCheck = new EventDelegate(init, "onLoginHintCheckBoxChanged");
+			onCheck.parameters[0].obj = init.popupWindow.checkBoxToggle;
+			onCheck.parameters[0].field = "value";
+			EventDelegate.Add(init.popupWindow.checkBoxToggle.onChange, onCheck);
+		}
+
+		// Load: the loading label, then the next scene
+		public static void BuildLoad()
+		{
+			Host.MainCamera();
+			Host.Fill(new GameObject("Load").AddComponent<MonoLoad>());
 		}
 
 		// the action library's example scene: the script and its two targets; prints their positions

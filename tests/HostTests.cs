@@ -20,3 +20,22 @@ public class HostTests : World
 		Assert.Contains("click", recorder.calls);
 	}
 }
+
+public class BootTests : World
+{
+	[Fact]
+	public void TheLogoSkipsOnATapAndTheSignInPromptGoesOnOfflineToLoad()
+	{
+		Host.Start(savePath, "Init");
+		Engine.Run(1.2f);
+		Assert.True(Host.Tap("Fullscreen"));
+		Engine.Run(2);
+		Assert.Contains("messageLabel: Sign in to Google Play Games to keep your save in the cloud?", Host.Show());
+		Assert.True(Host.Tap("checkBoxToggle"));
+		Assert.True(GameSystem.Sys().loginDontHintFlag);
+		Assert.True(Host.Tap("yesButton"));
+		Engine.Run(0.6f);
+		Assert.Equal("Load", Engine.currentScene);
+		Assert.Contains("loadingLabel: Loading...", Host.Show());
+	}
+}
