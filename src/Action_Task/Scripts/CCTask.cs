@@ -149,8 +149,6 @@ public class CCTask : MonoBehaviour, ISerializationCallbackReceiver
 			runningActions = new Dictionary<string, CCAction>();
 		}
 
-		runningActions.Add(name, action);
-
 		if (!(action is CCRepeatForever))
 		{
 			action = CCSequence.Create((CCFiniteTimeAction)action,
@@ -159,6 +157,7 @@ public class CCTask : MonoBehaviour, ISerializationCallbackReceiver
 			                           );
 		}
 		
+		runningActions.Add(name, action);
 		action.tag = tag;
 		CocosAction.RunAction(gameObject, action);
 	}

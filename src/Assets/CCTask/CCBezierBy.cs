@@ -10,6 +10,7 @@ public class CCBezierBy : CCActionInterval
     protected Vector3 m_startPosition;
     protected Vector3 m_previousPosition;
     protected bool m_bLerp;
+    protected ccBezierConfig m_sLerpConfig;
     
     protected CCBezierBy(GameObject target, float duration, ccBezierConfig config, bool isLerp, CCCoordinate coord)
     {
@@ -17,7 +18,7 @@ public class CCBezierBy : CCActionInterval
         this.actualTarget = target;
 
         this.m_Coord = coord;
-        this.m_sConfig = config;
+        this.m_sConfig = this.m_sLerpConfig = config;
         this.m_bLerp = isLerp;
     }
     
@@ -94,13 +95,8 @@ public class CCBezierBy : CCActionInterval
 
         if (this.m_bLerp)
         {
-            this.m_sConfig.controlPoint_1 = new Vector3(m_startPosition.x + (m_sConfig.endPoint.x - m_startPosition.x) *
-                m_sConfig.controlPoint_1.x, m_startPosition.y + (m_sConfig.endPoint.y - m_startPosition.y) 
-                    * m_sConfig.controlPoint_1.y, m_startPosition.z + (m_sConfig.endPoint.z - m_startPosition.z) 
-                    * m_sConfig.controlPoint_1.z);
-            this.m_sConfig.controlPoint_2 = new Vector3(m_startPosition.x + (m_sConfig.endPoint.x - m_startPosition.x)
-                * m_sConfig.controlPoint_2.x, m_startPosition.y + (m_sConfig.endPoint.y - m_startPosition.y) 
-                    * m_sConfig.controlPoint_2.y, m_startPosition.z + (m_sConfig.endPoint.z - m_startPosition.z) * m_sConfig.controlPoint_2.z);
+            this.m_sConfig.controlPoint_1 = Vector3.Scale(m_sConfig.endPoint, m_sLerpConfig.controlPoint_1);
+            this.m_sConfig.controlPoint_2 = Vector3.Scale(m_sConfig.endPoint, m_sLerpConfig.controlPoint_2);
         }
     }
     

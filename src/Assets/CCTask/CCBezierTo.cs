@@ -63,9 +63,9 @@ public class CCBezierTo : CCBezierBy
     public override void startWithTarget(GameObject pTarget)
     {
         base.startWithTarget(pTarget);
-        this.m_sConfig.controlPoint_1 = m_sToConfig.controlPoint_1 - m_startPosition;
-        this.m_sConfig.controlPoint_2 = m_sToConfig.controlPoint_2 - m_startPosition;
         this.m_sConfig.endPoint = m_sToConfig.endPoint - m_startPosition;
+        this.m_sConfig.controlPoint_1 = m_bLerp ? Vector3.Scale(m_sConfig.endPoint, m_sToConfig.controlPoint_1) : m_sToConfig.controlPoint_1 - m_startPosition;
+        this.m_sConfig.controlPoint_2 = m_bLerp ? Vector3.Scale(m_sConfig.endPoint, m_sToConfig.controlPoint_2) : m_sToConfig.controlPoint_2 - m_startPosition;
     }
 
     public new static CCBezierTo Create(CCTask.Action actionData)

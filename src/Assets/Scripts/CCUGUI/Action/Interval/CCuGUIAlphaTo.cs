@@ -9,6 +9,7 @@ public class CCuGUIAlphaTo : CCActionInterval
     protected float fromAlpha;
     protected float toAlpha;
     protected bool isRecursively;
+    protected bool useCurrentFrom;
 
     protected CCuGUIAlphaTo(float duration,
                             GameObject targetObj,
@@ -28,6 +29,7 @@ public class CCuGUIAlphaTo : CCActionInterval
             (allGraphicTargets[0] == null ? 0 : allGraphicTargets[0].color.a)
                 : from;
         this.toAlpha = to;
+        this.useCurrentFrom = from == -1;
         this.isRecursively = recursively;
     }
 
@@ -70,6 +72,9 @@ public class CCuGUIAlphaTo : CCActionInterval
     public override void startWithTarget(GameObject pTarget)
     {
         base.startWithTarget(pTarget);
+        if (this.useCurrentFrom) {
+            this.fromAlpha = allGraphicTargets[0] == null ? 0 : allGraphicTargets[0].color.a;
+        }
         CCuGUI.SetAlpha(this.allGraphicTargets, this.fromAlpha);
     }
 

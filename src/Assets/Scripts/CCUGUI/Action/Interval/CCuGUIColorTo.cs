@@ -9,6 +9,7 @@ public class CCuGUIColorTo : CCActionInterval
     protected Color fromColor;
     protected Color toColor;
     protected bool isRecursively;
+    protected bool useCurrentFrom;
 
     protected CCuGUIColorTo(float duration,
                             GameObject targetObj,
@@ -29,6 +30,7 @@ public class CCuGUIColorTo : CCActionInterval
             (allGraphicTargets[0] == null ? Color.white : allGraphicTargets[0].color)
                 : from;
         this.toColor = to;
+        this.useCurrentFrom = useCurrent;
         this.isRecursively = recursively;
     }
 
@@ -71,6 +73,9 @@ public class CCuGUIColorTo : CCActionInterval
     public override void startWithTarget(GameObject pTarget)
     {
         base.startWithTarget(pTarget);
+        if (this.useCurrentFrom) {
+            this.fromColor = allGraphicTargets[0] == null ? Color.white : allGraphicTargets[0].color;
+        }
         CCuGUI.SetColor(this.allGraphicTargets, this.fromColor);
     }
 
