@@ -10,6 +10,59 @@ namespace ElementalCraft.Host
 		{
 			Host.scenes["Init"] = BuildInit;
 			Host.scenes["Load"] = BuildLoad;
+			Host.scenes["Home"] = BuildHome;
+		}
+
+		// a list item: its widget on itself, a button (the item, tapped by its name), labels
+		public static T Item<T>(T item, string name) where T : MonoBehaviour
+		{
+			item.name = name;
+			item.gameObject.AddComponent<UIWidget>().height = 80;
+			Host.Fill(item);
+			foreach (var f in typeof(T).GetFields())
+			{
+				if (f.FieldType == typeof(UIWidget)) f.SetValue(item, item.GetComponent<UIWidget>());
+				if (f.FieldType == typeof(UIButton)) f.SetValue(item, item.gameObject.AddComponent<UIButton>());
+			}
+			return item;
+		}
+
+		static MonoVolume Volume(MonoVolume volume, float y)
+		{
+			volume.transform.localPosition = new Vector3(0, y, 0);
+			volume.barRangeSize = new Vector2(400, 40);
+			volume.focusSize = new Vector2(40, 40);
+			Host.Fill(volume);
+			Host.Touch(volume.barRangeTouch.gameObject, 400, 40).name = volume.name;
+			return volume;
+		}
+
+		// Home: the title list, three save slots, options with two sliders and the login hint, the staff roll
+		public static void BuildHome()
+		{
+			Host.MainCamera();
+			MonoHome home = new GameObject("Home").AddComponent<MonoHome>();
+			home.monoPopup = Popup(home.transform);
+			home.worldCamera = Host.Child<Camera>(home.transform, "WorldCamera");
+			home.selectItemPrototype = Item(Host.Child<MonoMenuItem>(home.transform, "Selection"), "Selection");
+			home.saveDataItemPrototype = Item(Host.Child<MonoSaveDataItem>(home.transform, "Slot"), "Slot");
+			home.optionMusicVolume = Volume(Host.Child<MonoVolume>(home.transform, "MusicVolume"), 100);
+			home.optionSoundVolume = Volume(Host.Child<MonoVolume>(home.transform, "SoundVolume"), 0);
+			home.staffScroll = Host.Child<GTouchScroll>(home.transform, "Staff");
+			home.worldObj = new GameObject("World");
+			Host.Fill(home);
+			foreach (var f in typeof(MonoHome).GetFields())
+			{
+				Component c = f.GetValue(home) as Component;
+				GameObject page = f.Name.StartsWith("option") ? home.pageSettingObj : f.Name.StartsWith("staff") ? home.pageStaffObj : null;
+				if (c != null && page != null) c.transform.SetParent(page.transform, false);
+			}
+			home.selectItemPrototype.transform.SetParent(home.pageSelectionObj.transform, false);
+			home.saveDataItemPrototype.transform.SetParent(home.pageLoadDataObj.transform, false);
+			home.optionSoundTouch = Host.Touch(home.optionSoundVolume.barRangeTouch.gameObject, 400, 40);
+			Host.Touch(home.optionLoginHintTouch.gameObject, 400, 40).name = "LoginHint";
+			home.backButtonObj.name = "Back";
+			home.staffScroll.touchSize = new Vector2(600, 400);
 		}
 
 		// a popup window with its mask, content, message, buttons and checkbox
