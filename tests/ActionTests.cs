@@ -200,14 +200,19 @@ public class ActionTests : World
 		Image child = new GameObject("Child").AddComponent<Image>();
 		child.transform.SetParent(canvas.transform);
 		image.color = new Color(1, 1, 1, 0.2f);
+		Image tint = new GameObject("Tint").AddComponent<Image>();
+		tint.color = Color.black;
 		CCuGUIAlphaTo fade = CCuGUIAlphaTo.Create(1, canvas, 1f);
+		CCuGUIColorTo toRed = CCuGUIColorTo.Create(1, tint, Color.red, false);
 		image.color = new Color(1, 1, 1, 0.6f);
+		tint.color = Color.white;
 		CocosAction.RunAction(go, CCSpawn.Create(
 			CCNGUIAlphaTo.Create(1, sprite, 1), CCNGUISpriteFillTo.Create(1, sprite, 0, 0.5f), CCNGUIColorTo.Create(1, label, Color.red),
-			fade, CCuGUIImageFillTo.Create(1, image, 0.25f)));
+			fade, toRed, CCuGUIImageFillTo.Create(1, image, 0.25f)));
 		Engine.Frame(0.5f);
 		Assert.Equal(0.75f, sprite.alpha, 3);
 		Assert.Equal(0.8f, child.color.a, 3);
+		Assert.Equal(new Color(1, 0.5f, 0.5f, 1), tint.color);
 		Engine.Run(0.6f);
 		Assert.Equal(1f, sprite.alpha, 3);
 		Assert.Equal(0.5f, sprite.fillAmount, 3);
