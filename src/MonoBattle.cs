@@ -1365,7 +1365,7 @@ public class MonoBattle : MonoBehaviour {
 		}
 		
 		if(hit.hasBuff("criticle_buff")){
-			damageRate += hit.getBuff("criticle_buff").value_02;
+			damageRate += hit.getBuff("criticle_buff").value_01;
 		}
 		
 		if(hit.hasBuff("berserk")){
