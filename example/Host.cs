@@ -80,11 +80,6 @@ namespace ElementalCraft.Host
 			return component;
 		}
 
-		public static GameObject Find(string name)
-		{
-			return Engine.Find(name);
-		}
-
 		public static Vector2 ScreenPoint(GameObject go)
 		{
 			GTouch touch = go.GetComponent<GTouch>();
@@ -107,7 +102,7 @@ namespace ElementalCraft.Host
 		// presses and releases the touch area, or clicks the NGUI button, of the object so named
 		public static bool Tap(string name)
 		{
-			GameObject go = Find(name);
+			GameObject go = Engine.Find(name);
 			if (go == null || !go.activeInHierarchy) return false;
 			if (go.GetComponent<GTouch>() != null)
 			{
@@ -121,7 +116,7 @@ namespace ElementalCraft.Host
 
 		public static bool Drag(string name, float dx, float dy, int steps = 10)
 		{
-			GameObject go = Find(name);
+			GameObject go = Engine.Find(name);
 			if (go == null || !go.activeInHierarchy) return false;
 			Vector2 p = ScreenPoint(go);
 			Engine.Press(p.x, p.y);

@@ -18,7 +18,7 @@ namespace UnityEngine
 			if (original is GameObject go) return CloneRoot(go, out _);
 			if (original is Component c)
 			{
-				GameObject clone = CloneRoot(c.gameObject, out Dictionary<Object, Object> map);
+				CloneRoot(c.gameObject, out Dictionary<Object, Object> map);
 				return map[c];
 			}
 			Object copy = (Object)MemberwiseCopy(original);
