@@ -21,7 +21,8 @@ namespace ElementalCraft.Host
 		{
 			Engine.Reset();
 			PlayerPrefs.path = savePath;
-			Debug.logger = s => { };
+			// missing art: blank sounds
+			Resources.placeholder = path => path.StartsWith("BGM/") || path.StartsWith("SFX/") ? new AudioClip { name = path } : null;
 			Engine.sceneBuilder = name =>
 			{
 				if (scenes.TryGetValue(name, out Action build)) build();
@@ -99,11 +100,24 @@ namespace ElementalCraft.Host
 			return cam.WorldToScreenPoint(world);
 		}
 
+		// the active object so named, or the button or touch area around the active label showing that text
+		public static GameObject Target(string name)
+		{
+			GameObject go = Engine.Find(name);
+			if (go != null && go.activeInHierarchy) return go;
+			foreach (GameObject root in Engine.rootObjects)
+				foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
+					if (label.text == name)
+						for (Transform t = label.transform; t != null; t = t.parent)
+							if (t.GetComponent<UIButton>() != null || t.GetComponent<GTouch>() != null) return t.gameObject;
+			return null;
+		}
+
 		// presses and releases the touch area, or clicks the NGUI button, of the object so named
 		public static bool Tap(string name)
 		{
-			GameObject go = Engine.Find(name);
-			if (go == null || !go.activeInHierarchy) return false;
+			GameObject go = Target(name);
+			if (go == null) return false;
 			if (go.GetComponent<GTouch>() != null)
 			{
 				Engine.Tap(ScreenPoint(go));
@@ -116,8 +130,8 @@ namespace ElementalCraft.Host
 
 		public static bool Drag(string name, float dx, float dy, int steps = 10)
 		{
-			GameObject go = Engine.Find(name);
-			if (go == null || !go.activeInHierarchy) return false;
+			GameObject go = Target(name);
+			if (go == null) return false;
 			Vector2 p = ScreenPoint(go);
 			Engine.Press(p.x, p.y);
 			Engine.Frame();
@@ -165,6 +179,10 @@ namespace ElementalCraft.Host
 					TouchScreenKeyboard.Type(arg);
 					Engine.Frame();
 					break;
+				case "back":
+					Input.PressBack();
+					Engine.Frame();
+					break;
 				case "show":
 					output.WriteLine("[" + Engine.currentScene + "]");
 					foreach (string l in Show()) output.WriteLine("  " + l);
@@ -172,7 +190,7 @@ namespace ElementalCraft.Host
 				case "quit":
 					return false;
 				default:
-					output.WriteLine("commands: wait SECONDS | tap NAME | drag NAME DX DY | type TEXT | show | quit");
+					output.WriteLine("commands: wait SECONDS | tap NAME | drag NAME DX DY | type TEXT | back | show | quit");
 					break;
 			}
 			return true;

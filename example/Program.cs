@@ -14,6 +14,7 @@ namespace ElementalCraft.Host
 				return 0;
 			}
 			string save = Environment.GetEnvironmentVariable("ELEMENTALCRAFT_SAVE") ?? Path.Combine(Environment.CurrentDirectory, "elementalcraft-save.json");
+			Debug.logger = s => Console.Error.WriteLine(s);
 			Host.Start(save, "Init");
 			string line;
 			while ((line = Console.ReadLine()) != null)

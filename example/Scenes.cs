@@ -34,6 +34,7 @@ namespace ElementalCraft.Host
 			volume.focusSize = new Vector2(40, 40);
 			Host.Fill(volume);
 			Host.Touch(volume.barRangeTouch.gameObject, 400, 40).name = volume.name;
+			Host.Touch(volume.fullscreenTouch.gameObject, Screen.width * 2, Screen.height * 2);
 			return volume;
 		}
 
@@ -61,8 +62,18 @@ namespace ElementalCraft.Host
 			home.saveDataItemPrototype.transform.SetParent(home.pageLoadDataObj.transform, false);
 			home.optionSoundTouch = Host.Touch(home.optionSoundVolume.barRangeTouch.gameObject, 400, 40);
 			Host.Touch(home.optionLoginHintTouch.gameObject, 400, 40).name = "LoginHint";
+			home.optionLoginHintTouch.transform.localPosition = new Vector3(0, -100, 0);
 			home.backButtonObj.name = "Back";
-			home.staffScroll.touchSize = new Vector2(600, 400);
+			foreach (GameObject go in new[] { home.backButtonObj, home.pageSettingObj, home.pageStaffObj }) go.AddComponent<UIWidget>();
+			// the credits scroll up inside the clip panel, the staff touch area over it
+			GameObject credits = Host.Child(home.staffClipPanel.transform, "Credits");
+			foreach (var f in typeof(MonoHome).GetFields())
+				if (f.Name.StartsWith("staff") && f.FieldType == typeof(UILabel)) ((UILabel)f.GetValue(home)).transform.SetParent(credits.transform, false);
+			home.staffSpecialValueLabel.transform.localPosition = new Vector3(0, -900, 0);
+			home.staffClipPanel.baseClipRegion = new Vector4(0, 0, 600, 400);
+			home.staffScroll.scrollTargets = new[] { new GTouchScroll.ScrollObject { target = credits } };
+			home.staffScroll.scrollAxisY = true;
+			home.staffScroll.touchAlign = GTouch.Align.TopCenter;
 		}
 
 		// a popup window with its mask, content, message, buttons and checkbox

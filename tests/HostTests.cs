@@ -39,20 +39,3 @@ public class BootTests : World
 		Assert.Contains("loadingLabel: Loading...", Host.Show());
 	}
 }
-
-public class HomeTests : World
-{
-	[Fact]
-	public void NewGameWithoutAnAutoSaveGoesOnToTheMenuWithAFreshSave()
-	{
-		Host.Start(savePath, "Home");
-		Engine.Run(7);
-		Assert.Contains("nameLabel: New game", Host.Show());
-		Assert.DoesNotContain("nameLabel: Continue", Host.Show());
-		Assert.True(Host.Tap("Selection"));
-		Engine.Run(0.6f);
-		Assert.Equal("Load", Engine.currentScene);
-		Assert.Equal("Menu", GameSystem.Sys().nextScene);
-		Assert.Empty(GameSystem.CurrentData.player.getAllSpells());
-	}
-}

@@ -318,17 +318,17 @@ namespace UnityEngine
 	// desktop: the mouse; the host sets it through Engine.Press/Move/Release
 	public static class Input
 	{
-		static bool held, down, up;
-		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+		static bool held, down, up, back;
 		public static float scrollWheel;
 		public static Vector3 mousePosition { get; private set; }
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index)); }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 ? down : button == 1 && back; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-		public static void PressKey(KeyCode key) { keys.Add(key); }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		// stand-in only: the back key, which the editor's play mode takes from the right mouse button
+		public static void PressBack() { back = true; }
 		public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? scrollWheel : 0; }
 		internal static void Set(float x, float y, bool button)
 		{
@@ -337,7 +337,7 @@ namespace UnityEngine
 			if (!button && held) up = true;
 			held = button;
 		}
-		internal static void EndFrame() { down = up = false; keys.Clear(); scrollWheel = 0; }
+		internal static void EndFrame() { down = up = back = false; scrollWheel = 0; }
 		internal static void Reset() { held = false; EndFrame(); mousePosition = Vector3.zero; }
 	}
 
@@ -354,7 +354,8 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		// played as in the editor's play mode on a desktop (mouse; right click is the back key), outside the editor itself
+		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsEditor; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;

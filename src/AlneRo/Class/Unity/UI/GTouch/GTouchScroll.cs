@@ -132,7 +132,7 @@ public class GTouchScroll : GTouch
 		if (scrollSize.x > touchLength)
 		{
 			float lengthMax = scrollSize.x - touchLength;
-			anchorPoint.x = Mathf.Lerp(-lengthMax, lengthMax, anchorX); // 對齊端-x, 對齊中心0, 對齊端+x
+			anchorPoint.x = lengthMax * anchorX; // 對齊本來位置0, 中心0.5, 另一端1
 		}
 		else
 		{
@@ -158,7 +158,7 @@ public class GTouchScroll : GTouch
 		if (scrollSize.y > touchLength)
 		{
 			float lengthMax = scrollSize.y - touchLength;
-			anchorPoint.y = Mathf.Lerp(-lengthMax, lengthMax, anchorY); // 對齊端-y, 對齊中心0, 對齊端y+
+			anchorPoint.y = lengthMax * anchorY; // 對齊本來位置0, 中心0.5, 另一端1
 		}
 		else
 		{
