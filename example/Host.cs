@@ -109,7 +109,7 @@ namespace ElementalCraft.Host
 				foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
 					if (label.text == name)
 						for (Transform t = label.transform; t != null; t = t.parent)
-							if (t.GetComponent<UIButton>() != null || t.GetComponent<GTouch>() != null) return t.gameObject;
+							if (t.GetComponent<UIButton>() != null || t.GetComponent<GTouch>() != null || t.GetComponent<UIEventListener>() != null || t.GetComponent<UIToggle>() != null) return t.gameObject;
 			return null;
 		}
 

@@ -11,6 +11,7 @@ namespace ElementalCraft.Host
 			Host.scenes["Init"] = BuildInit;
 			Host.scenes["Load"] = BuildLoad;
 			Host.scenes["Home"] = BuildHome;
+			Host.scenes["Menu"] = BuildMenu;
 		}
 
 		// a list item: its widget on itself, a button (the item, tapped by its name), labels

@@ -71,13 +71,14 @@ namespace UnityEngine
 		public static void Move(float x, float y) { Input.Set(x, y, Input.GetMouseButton(0)); }
 		public static void Release(float x, float y) { Input.Set(x, y, false); }
 
-		// press, hold two frames, release: a tap or a click on the screen point
+		// press, hold two frames, release and let three frames pass: a tap or a click on the screen point
 		public static void Tap(Vector2 screen)
 		{
 			Press(screen.x, screen.y);
 			Frame();
 			Frame();
 			Release(screen.x, screen.y);
+			Frame();
 			Frame();
 			Frame();
 		}
