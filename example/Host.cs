@@ -21,8 +21,7 @@ namespace ElementalCraft.Host
 		{
 			Engine.Reset();
 			PlayerPrefs.path = savePath;
-			// missing art: blank sounds
-			Resources.placeholder = path => path.StartsWith("BGM/") || path.StartsWith("SFX/") ? new AudioClip { name = path } : null;
+			Resources.placeholder = Blank;
 			Engine.sceneBuilder = name =>
 			{
 				if (scenes.TryGetValue(name, out Action build)) build();
@@ -31,6 +30,17 @@ namespace ElementalCraft.Host
 			Scenes.Register();
 			UnityEngine.SceneManagement.SceneManager.LoadScene(firstScene);
 			Engine.Frame();
+		}
+
+		// missing art: blank sounds, skybox materials and terrains
+		static Object Blank(string path)
+		{
+			if (path.StartsWith("BGM/") || path.StartsWith("SFX/")) return new AudioClip { name = path };
+			if (path.StartsWith("SkyBox/")) return new Material((Shader)null) { name = path };
+			if (!path.StartsWith("Terrain/")) return null;
+			GameObject terrain = new GameObject(path.Substring(8));
+			Engine.RegisterAsset(path, terrain);
+			return terrain;
 		}
 
 		// the camera a scene sees through: orthographic, one world unit a screen pixel, centre at the origin

@@ -12,6 +12,7 @@ namespace ElementalCraft.Host
 			Host.scenes["Load"] = BuildLoad;
 			Host.scenes["Home"] = BuildHome;
 			Host.scenes["Menu"] = BuildMenu;
+			Host.scenes["Battle"] = BuildBattle;
 		}
 
 		// a list item: its widget on itself, a button (the item, tapped by its name), labels

@@ -5,25 +5,6 @@ using Xunit;
 
 public class MenuTests : World
 {
-	// a save at the given talent level, every tutorial but the given ones seen
-	static SaveData Save(int level, params int[] tutorials)
-	{
-		SaveData data = new SaveData();
-		data.player.TalentExp = GameSystem.GetCurrentAllExp(level);
-		for (int i = 0; i < data.tutorialFlags.Length; i++) data.tutorialFlags[i] = !tutorials.Contains(i);
-		return data;
-	}
-
-	// the game's own way in: the save made current, then the Load scene on to the Menu
-	void EnterMenu(SaveData data)
-	{
-		Host.Start(savePath, "Home");
-		GameSystem.CurrentData = data;
-		GameSystem.LoadScene("Menu");
-		Engine.Run(3);
-		Assert.Equal("Menu", Engine.currentScene);
-	}
-
 	[Fact]
 	public void ThePanelShowsTheSaveAndTutorialFiveShowsOnceWhenTalentPointsWait()
 	{

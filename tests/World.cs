@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ElementalCraft.Host;
 using UnityEngine;
 using Xunit;
@@ -18,6 +19,36 @@ public abstract class World : IDisposable
 		Engine.Reset();
 		PlayerPrefs.path = savePath;
 		Debug.logger = s => log.Add(s);
+	}
+
+	// a save at the given talent level, every tutorial but the given ones seen
+	protected static SaveData Save(int level, params int[] tutorials)
+	{
+		SaveData data = new SaveData();
+		data.player.TalentExp = GameSystem.GetCurrentAllExp(level);
+		for (int i = 0; i < data.tutorialFlags.Length; i++) data.tutorialFlags[i] = !tutorials.Contains(i);
+		return data;
+	}
+
+	// the game's own way in: the save made current, then the Load scene on to the Menu
+	protected void EnterMenu(SaveData data)
+	{
+		Host.Start(savePath, "Home");
+		GameSystem.CurrentData = data;
+		GameSystem.LoadScene("Menu");
+		Engine.Run(3);
+		Assert.Equal("Menu", Engine.currentScene);
+	}
+
+	// steps frames until the condition holds, for at most the given seconds
+	protected static bool RunUntil(Func<bool> condition, float seconds = 60)
+	{
+		for (float t = 0; t < seconds; t += Engine.frameTime)
+		{
+			if (condition()) return true;
+			Engine.Frame();
+		}
+		return condition();
 	}
 
 	public void Dispose()

@@ -85,7 +85,7 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public string playing { get; private set; }
 		public AnimationState this[string name] { get { return states.TryGetValue(name, out AnimationState s) ? s : null; } }
 		public void AddClip(AnimationClip clip, string name) { states[name] = new AnimationState { clip = clip, name = name }; }

@@ -83,6 +83,13 @@ namespace UnityEngine
 			Frame();
 		}
 
+		// stand-in only: takes a built object out of the scene, as an asset that Resources.Load hands out
+		public static void RegisterAsset(string path, GameObject asset)
+		{
+			foreach (Transform t in asset.GetComponentsInChildren<Transform>(true)) allObjects.Remove(t.gameObject);
+			Resources.registered[path] = asset;
+		}
+
 		// back to an empty world with a fresh clock
 		public static void Reset()
 		{

@@ -52,6 +52,12 @@ public class MonoCubeManager : MonoBehaviour
         return commandWindow.isOpening();
     }
 
+    // the board waits while a window or a tutorial covers it
+    bool isCovered()
+    {
+        return callback == null || isAnyWindowOpening() || battleUI.isPlayingTutorial();
+    }
+
     public void openMonsterInfo(RoleProperty monster)
     {
         commandWindow.setInfoTarget(monster);
@@ -119,7 +125,7 @@ public class MonoCubeManager : MonoBehaviour
 
     void onButtonClick(GameObject btnObj)
     {
-        if (callback == null || isAnyWindowOpening())
+        if (isCovered())
         {
             return;
         }
@@ -144,7 +150,7 @@ public class MonoCubeManager : MonoBehaviour
 
     void Update()
     {
-        if (callback == null || isAnyWindowOpening())
+        if (isCovered())
         {
             return;
         }
