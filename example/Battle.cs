@@ -126,7 +126,8 @@ namespace ElementalCraft.Host
 				item.itemType = type == "spell" ? MonoCommandItem.Type.Spell : type == "skill" ? MonoCommandItem.Type.Skill : MonoCommandItem.Type.Info;
 				item.rootWidget = item.gameObject.AddComponent<UIWidget>();
 				item.toggle = item.gameObject.AddComponent<UIToggle>();
-				item.toggle.group = 20;
+				item.toggle.group = 1;
+				item.toggle.startsActive = true;
 				item.cubeObjs = Enumerable.Range(0, 4).Select(i => Host.Child(item.transform, "Cost" + i)).ToArray();
 				item.cubeCostLabels = item.cubeObjs.Select(o => Host.Child<UILabel>(o.transform, "costLabel")).ToArray();
 				item.btnSelectObj = item.gameObject;
@@ -141,6 +142,9 @@ namespace ElementalCraft.Host
 				GameObject page = f.Name.StartsWith("spell") ? window.spellWindowObj : f.Name.StartsWith("skill") ? window.skillWindowObj : f.Name.StartsWith("info") ? window.infoWindowObj : null;
 				if (f.GetValue(window) is Component c && page != null && c.transform.parent == window.transform) c.transform.SetParent(page.transform, false);
 			}
+			// each button's label on the button (spellCloseLabel on spellCloseButton)
+			foreach (var f in typeof(MonoCommandWindow).GetFields().Where(f => f.Name.EndsWith("Label")))
+				if (typeof(MonoCommandWindow).GetField(f.Name.Replace("Label", "Button"))?.GetValue(window) is UIButton button) ((UILabel)f.GetValue(window)).transform.SetParent(button.transform, false);
 			window.gameObject.SetActive(false);
 			return window;
 		}

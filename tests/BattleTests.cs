@@ -68,4 +68,84 @@ public class BattleTests : World
 		Assert.True(Host.Tap("ResultTouch"));
 		Assert.True(RunUntil(() => Engine.currentScene == "Menu", 3));
 	}
+
+	MonoCube[] cubes;
+
+	// Meadow 1 with the given spells and learnt talent nodes, on to the player's first turn
+	void Turn(string[] spells, params string[] nodes)
+	{
+		SaveData data = Save(5);
+		foreach (string spell in spells) data.player.addSpell(spell);
+		data.currentGraph.graph.AddRange(nodes);
+		EnterBattle(data);
+		Assert.True(PlayerTurn());
+		cubes = MonoCubeManager.Manager.cubes;
+		Assert.False(Engine.Find("cubeMaskObj").activeSelf);
+	}
+
+	void Lay(int from, params int[] elements)
+	{
+		for (int i = 0; i < elements.Length; i++) cubes[from + i].cubeSerial = elements[i];
+	}
+
+	[Fact]
+	public void LinkedCubesAndTheSpellListChooseSpellsAnUnknownCostIsMarkedAndTheCommitCastsThem()
+	{
+		Turn(new[] { "earth", "armor" });
+		Lay(0, 3);
+		Assert.True(Host.Tap("Cube0"));
+		Assert.Equal(MonoCommandItem.SPELL_SELECTED, MonoCubeManager.Manager.checkSpellState("earth"));
+
+		Lay(4, 0, 0, 0, 0);
+		Assert.True(Host.Drag("Cube4", 330, 0));
+		Assert.Equal(new[] { true, true, true, true }, cubes.Skip(4).Take(4).Select(c => c.errorWidget.gameObject.activeSelf));
+		Assert.Equal(0, cubes[4].cubeSerial);
+
+		Lay(8, 3, 3);
+		Assert.True(Host.Tap("Spells"));
+		Engine.Run(1);
+		Assert.True(Host.Tap("Armor"));
+		Assert.Equal(MonoCommandItem.SPELL_SELECTED, MonoCubeManager.Manager.checkSpellState("armor"));
+		Assert.True(Host.Tap("Close"));
+		Engine.Run(1);
+
+		Assert.True(Host.Tap("Attack"));
+		RoleProperty player = MonoBattle.Battle.getPlayer();
+		Assert.True(RunUntil(() => player.hasBuff("earth") && player.hasBuff("armor"), 10));
+	}
+
+	[Fact]
+	public void ASummonTurnsThePickedCubeWithinItsUsesAndALongPressShowsTheMonster()
+	{
+		Turn(new[] { "earth" }, "201", "202");
+		Lay(0, 0);
+		Assert.True(Host.Tap("Skills"));
+		Engine.Run(1);
+		Assert.True(Host.Tap("Summon fire"));
+		Assert.True(Host.Tap("Cast"));
+		Assert.True(Host.Tap("Close"));
+		Engine.Run(1);
+		Assert.True(Host.Tap("Cube0"));
+		Assert.Equal(2, cubes[0].cubeSerial);
+		ActiveSkill summon = MonoBattle.Battle.getPlayer().getAllSkills().First(s => s.key == "summon_fire");
+		Assert.Equal(0, summon.value_01);
+
+		Lay(1, 0);
+		Assert.True(Host.Tap("Skills"));
+		Engine.Run(1);
+		Assert.True(Host.Tap("Summon fire"));
+		Assert.False(Host.Tap("Cast"));
+		Assert.True(Host.Tap("Close"));
+		Engine.Run(1);
+		Assert.True(Host.Tap("Cube1"));
+		Assert.Equal(0, cubes[1].cubeSerial);
+
+		GameObject monster = Engine.Find("Touch");
+		Vector2 p = Host.ScreenPoint(monster);
+		Engine.Press(p.x, p.y);
+		Engine.Run(0.7f);
+		Engine.Release(p.x, p.y);
+		Engine.Run(1);
+		Assert.Contains("infoNameLabel: Earth Beast", Host.Show());
+	}
 }

@@ -88,9 +88,13 @@ public class MonoCubeManager : MonoBehaviour
         }
     }
 
+    // choosing another skill in the list drops a pick not yet made
     public void onActiveSkillSelect(ActiveSkill skill)
     {
-        pickSkill = null;
+        if (pickSkill != skill)
+        {
+            pickSkill = null;
+        }
     }
 
     public void onActiveSkillCast(ActiveSkill skill)
@@ -155,13 +159,11 @@ public class MonoCubeManager : MonoBehaviour
             return;
         }
 
-        bool touching = false;
         for (int i = 0; i < cubes.Length; i++)
         {
             int state = cubes[i].cubeTouch.getState();
             if (state == GTouch.TOUCH_PRESS)
             {
-                touching = true;
                 if (pickSkill != null)
                 {
                     pickCube(cubes[i]);
@@ -175,12 +177,12 @@ public class MonoCubeManager : MonoBehaviour
             }
             else if (state == GTouch.TOUCH_DRAG || state == GTouch.TOUCH_ENTER)
             {
-                touching = true;
                 linkCube(cubes[i]);
             }
         }
 
-        if (!touching && linkCubes.Count > 0)
+        // the link ends when the finger leaves the screen, also between cubes
+        if (GTouchManager.manager().allPointerList.Count == 0 && linkCubes.Count > 0)
         {
             finishLink();
         }
