@@ -185,6 +185,16 @@ namespace ElementalCraft.Host
 					if (d.Length < 3 || !Drag(d[0], float.Parse(d[1], CultureInfo.InvariantCulture), float.Parse(d[2], CultureInfo.InvariantCulture)))
 						output.WriteLine("(nothing to drag named " + arg + ")");
 					break;
+				case "hold":
+					string[] h = arg.Split(' ');
+					GameObject held = h.Length == 2 ? Target(h[0]) : null;
+					if (held == null) { output.WriteLine("(nothing to hold named " + arg + ")"); break; }
+					Vector2 p = ScreenPoint(held);
+					Engine.Press(p.x, p.y);
+					Engine.Run(float.Parse(h[1], CultureInfo.InvariantCulture));
+					Engine.Release(p.x, p.y);
+					Engine.Frame();
+					break;
 				case "type":
 					TouchScreenKeyboard.Type(arg);
 					Engine.Frame();
@@ -200,7 +210,7 @@ namespace ElementalCraft.Host
 				case "quit":
 					return false;
 				default:
-					output.WriteLine("commands: wait SECONDS | tap NAME | drag NAME DX DY | type TEXT | back | show | quit");
+					output.WriteLine("commands: wait SECONDS | tap NAME | hold NAME SECONDS | drag NAME DX DY | type TEXT | back | show | quit");
 					break;
 			}
 			return true;

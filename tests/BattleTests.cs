@@ -148,4 +148,53 @@ public class BattleTests : World
 		Engine.Run(1);
 		Assert.Contains("infoNameLabel: Earth Beast", Host.Show());
 	}
+
+	[Fact]
+	public void TheMonsterTakesItsHighestPrioritySkillAndAttacksWhileItCoolsDown()
+	{
+		EnterBattle(Save(5));
+		System.Collections.Generic.List<string> skills = new System.Collections.Generic.List<string>();
+		GameObject shown = Engine.Find("monsterSkillItem");
+		bool wasShown = false;
+		for (int frame = 0; frame < 30 * 60 && skills.Count < 3; frame++)
+		{
+			if (Engine.Find("Aim").activeInHierarchy && !Engine.Find("CommandWindow").activeSelf) Host.Tap("Attack");
+			if (shown.activeSelf && !wasShown) skills.Add(shown.GetComponent<MonoBuffItem>().buffLabel.text);
+			wasShown = shown.activeSelf;
+			Engine.Frame();
+		}
+		Assert.Equal(new[] { "Recovery", "Attack", "Recovery" }, skills);
+	}
+
+	[Fact]
+	public void AWindAttackOnAnEarthMonsterIsWeakAndTheNumberShownIsTheHPLost()
+	{
+		Turn(new[] { "wind" });
+		RoleProperty monster = Engine.Find("Monster(Clone)").GetComponent<MonoCharacter>().master;
+		float before = monster.CurrentHP;
+		Lay(0, 0);
+		Assert.True(Host.Tap("Cube0"));
+		Assert.True(Host.Tap("Attack"));
+		Assert.True(RunUntil(() => Shown("weakDamageLabel") != "", 10));
+		Assert.Equal(((int)(before - monster.CurrentHP)).ToString(), Shown("weakDamageLabel"));
+		Assert.Equal("", Shown("normalDamageLabel"));
+	}
+
+	[Fact]
+	public void AnActionPlaysForItsAnimationThenStandsAndDeathStaysUntilRevive()
+	{
+		EnterBattle(Save(5));
+		MonoCharacter monster = Engine.Find("Monster(Clone)").GetComponent<MonoCharacter>();
+		monster.ChangeAction("Attack", 1);
+		Engine.Run(1);
+		Assert.Equal("Attack", monster.CurrentAction);
+		Engine.Run(0.3f);
+		Assert.Equal("Stand", monster.CurrentAction);
+		monster.ChangeAction("Death", 1);
+		Engine.Run(3);
+		Assert.Equal("Death", monster.CurrentAction);
+		monster.ChangeAction("Revive", 1);
+		Engine.Run(1);
+		Assert.Equal("Stand", monster.CurrentAction);
+	}
 }
