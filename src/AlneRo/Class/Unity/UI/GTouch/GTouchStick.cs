@@ -79,7 +79,8 @@ public class GTouchStick : GTouch
 
 		if (
 			getState() == /*TouchStage.TouchStart*/1 ||
-			getState() == /*TouchStage.TouchMoved*/2
+			getState() == /*TouchStage.TouchMoved*/2 ||
+			getState() == /*TouchStage.PressStart*/5
 			)
 		{
 			stickRelative = useCamera.ScreenToWorldPoint(getPointerInScreen(0)) - transform.position;
