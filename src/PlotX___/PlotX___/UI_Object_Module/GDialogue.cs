@@ -276,7 +276,7 @@ public class GDialogue : MonoBehaviour {
 					dialogueFont.updateDrawText(i, editTexts[i].texts[j], anchorX + width - anchorOffset.x, anchorY - totalOffset - anchorOffset.y, color);
 					width += dialogueFont.getStringWidth(editTexts[i].texts[j]);
 				}
-				if(i == typingLineIndex) {
+				if(i == typingLineIndex && textClip >= 0) {
 					Color color = editTexts[i].textColors[textClip];
 					color.a = textAlpha;
 					dialogueFont.updateDrawText(i, editTexts[i].findClipText(typingTextIndex, true), anchorX + width - anchorOffset.x, anchorY - totalOffset - anchorOffset.y, color);
