@@ -114,7 +114,7 @@ public class GCameraClipping : MonoBehaviour
 		if (clippingTarget.rect.y >= 0) targetHeightRate = Mathf.Clamp(targetHeightRate - clippingTarget.rect.y, 0, 1);
 
 		hold.x *= targetWidthRate;
-		hold.x += clippingTarget.rect.x < 0 ? 0 : clippingTarget.rect.x * 0.5f;
+		hold.x += clippingTarget.rect.x < 0 ? 0 : clippingTarget.rect.x;
 		hold.y *= targetHeightRate;
 		hold.y += clippingTarget.rect.y < 0 ? 0 : clippingTarget.rect.y;
 
