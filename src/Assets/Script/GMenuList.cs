@@ -197,7 +197,7 @@ public partial class GMenuList
         while (itemList[itemList.Count - 1].getItemRange().y -
             itemList[itemList.Count - 1].getItemRange().height * 0.5f >= bottomBound)
         {
-            int dataIndex = firstItemDataIndex + itemList.Count - 1;
+            int dataIndex = firstItemDataIndex + itemList.Count - 1 - dataStartIndex;
             if (dataIndex >= datas.Length - 1)
             {
                 break;
