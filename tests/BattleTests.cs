@@ -114,37 +114,35 @@ public class BattleTests : World
 		Assert.True(RunUntil(() => player.hasBuff("earth") && player.hasBuff("armor"), 10));
 	}
 
+	// opens the skill window, picks the skill, casts it if the window lets it, and closes the window
+	static bool Cast(string skill)
+	{
+		Assert.True(Host.Tap("Skills"));
+		Engine.Run(1);
+		Assert.True(Host.Tap(skill));
+		bool cast = Host.Tap("Cast");
+		Assert.True(Host.Tap("Close"));
+		Engine.Run(1);
+		return cast;
+	}
+
 	[Fact]
 	public void ASummonTurnsThePickedCubeWithinItsUsesAndALongPressShowsTheMonster()
 	{
 		Turn(new[] { "earth" }, "201", "202");
 		Lay(0, 0);
-		Assert.True(Host.Tap("Skills"));
-		Engine.Run(1);
-		Assert.True(Host.Tap("Summon fire"));
-		Assert.True(Host.Tap("Cast"));
-		Assert.True(Host.Tap("Close"));
-		Engine.Run(1);
+		Assert.True(Cast("Summon fire"));
 		Assert.True(Host.Tap("Cube0"));
 		Assert.Equal(2, cubes[0].cubeSerial);
 		ActiveSkill summon = MonoBattle.Battle.getPlayer().getAllSkills().First(s => s.key == "summon_fire");
 		Assert.Equal(0, summon.value_01);
 
 		Lay(1, 0);
-		Assert.True(Host.Tap("Skills"));
-		Engine.Run(1);
-		Assert.True(Host.Tap("Summon fire"));
-		Assert.False(Host.Tap("Cast"));
-		Assert.True(Host.Tap("Close"));
-		Engine.Run(1);
+		Assert.False(Cast("Summon fire"));
 		Assert.True(Host.Tap("Cube1"));
 		Assert.Equal(0, cubes[1].cubeSerial);
 
-		GameObject monster = Engine.Find("Touch");
-		Vector2 p = Host.ScreenPoint(monster);
-		Engine.Press(p.x, p.y);
-		Engine.Run(0.7f);
-		Engine.Release(p.x, p.y);
+		Host.Command("hold Touch 0.7");
 		Engine.Run(1);
 		Assert.Contains("infoNameLabel: Earth Beast", Host.Show());
 	}

@@ -19,6 +19,7 @@ public abstract class World : IDisposable
 		Engine.Reset();
 		PlayerPrefs.path = savePath;
 		Debug.logger = s => log.Add(s);
+		Resources.placeholder = null;
 	}
 
 	// a save at the given talent level, every tutorial but the given ones seen
