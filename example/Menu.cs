@@ -44,6 +44,15 @@ namespace ElementalCraft.Host
 			return page;
 		}
 
+		// a page's back button at the bottom left, its widget on itself and its label on it
+		static GameObject BackButton(Transform page, string name, out UILabel label)
+		{
+			GameObject back = Host.Child(page, name, new Vector3(-500, -300, 0));
+			back.AddComponent<UIWidget>();
+			label = Host.Child<UILabel>(back.transform, "backButtonLabel");
+			return back;
+		}
+
 		static PageStage BuildStagePage(Transform parent)
 		{
 			PageStage page = Page<PageStage>(parent, "PageStage");
@@ -62,9 +71,7 @@ namespace ElementalCraft.Host
 			page.hardWidget = Host.Child<UIWidget>(page.difficultyTouch.transform, "Hard");
 			page.normalLabel = Host.Child<UILabel>(page.normalWidget.transform, "normalLabel");
 			page.hardLabel = Host.Child<UILabel>(page.hardWidget.transform, "hardLabel");
-			page.backButtonObj = Host.Child(page.transform, "StageBack", new Vector3(-500, -300, 0));
-			page.backButtonObj.AddComponent<UIWidget>();
-			page.backButtonLabel = Host.Child<UILabel>(page.backButtonObj.transform, "backButtonLabel");
+			page.backButtonObj = BackButton(page.transform, "StageBack", out page.backButtonLabel);
 			page.itemRangeWidget = Host.Child<UIWidget>(page.transform, "ItemRange");
 			page.itemRangeWidget.height = 500;
 			page.itemRangeWidget.gameObject.AddComponent<BoxCollider>();
@@ -80,9 +87,7 @@ namespace ElementalCraft.Host
 			page.saveDataItemPrototype = Item(Host.Child<MonoSaveDataItem>(page.saveDataItemsObj.transform, "Slot"), "Slot");
 			page.saveDataItemRangeWidget = Host.Child<UIWidget>(page.saveDataItemsObj.transform, "SlotRange");
 			page.saveDataItemRangeWidget.height = 500;
-			page.backButtonObj = Host.Child(page.transform, "SystemBack", new Vector3(-500, -300, 0));
-			page.backButtonObj.AddComponent<UIWidget>();
-			page.backButtonLabel = Host.Child<UILabel>(page.backButtonObj.transform, "backButtonLabel");
+			page.backButtonObj = BackButton(page.transform, "SystemBack", out page.backButtonLabel);
 			return page;
 		}
 
