@@ -81,7 +81,12 @@ public class ActionTests : World
 			CCCallFunc.Create(recorder.gameObject, "onMessage", "done")));
 		CCEaseElasticOut forever = CCEaseElasticOut.Create(CCRotateBy.Create(0.5f, 0, 0, 10));
 		CocosAction.RunAction(recorder.gameObject, CCRepeatForever.Create(forever));
+		GameObject eased = new GameObject("Eased"), looped = new GameObject("Looped");
+		CocosAction.RunAction(eased, CCSequence.Create(CCEaseExponentialIn.Create(CCMoveBy.Create(0.5f, new Vector3(100, 0, 0))), CCEaseExponentialInOut.Create(CCMoveBy.Create(0.5f, new Vector3(0, 100, 0)))));
+		CocosAction.RunAction(looped, CCRepeatForever.Create(CCMoveBy.Create(0.45f, new Vector3(1, 0, 0))));
 		Engine.Run(1.7f);
+		Near(new Vector3(100, 100, 0), eased.transform.localPosition);
+		Near(new Vector3(1.7f / 0.45f, 0, 0), looped.transform.localPosition);
 		Assert.Equal(new[] { "lap", "lap" }, order.ToArray());
 		Near(new Vector3(2, 1, 0), go.transform.localPosition);
 		Near(new Vector3(2, 2, 2), go.transform.localScale);

@@ -59,6 +59,11 @@ public class CCActionInterval : CCFiniteTimeAction
 {
     protected float m_elapsed;
 
+    public float elapsed
+    {
+        get { return m_elapsed; }
+    }
+
     protected void initWithDuration(float d)
     {
         m_fDuration = Mathf.Max(d, 0.0f);

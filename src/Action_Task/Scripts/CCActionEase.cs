@@ -199,7 +199,7 @@ public class CCEaseExponentialIn : CCActionEase
 
     protected override float ease(float t)
     {
-        return (t == 0.0f) ? 0.0f : Mathf.Pow(2.0f, 10.0f * (t - 1.0f)) - 0.001f;
+        return (t == 0.0f || t == 1.0f) ? t : Mathf.Pow(2.0f, 10.0f * (t - 1.0f)) - 0.001f;
     }
 
     public static CCEaseExponentialIn Create(CCTask.Action actionData)
@@ -243,6 +243,11 @@ public class CCEaseExponentialInOut : CCActionEase
 
     protected override float ease(float t)
     {
+        if (t == 0.0f || t == 1.0f)
+        {
+            return t;
+        }
+
         t *= 2.0f;
         return (t < 1.0f) ? 0.5f * Mathf.Pow(2.0f, 10.0f * (t - 1.0f)) : 0.5f * (2.0f - Mathf.Pow(2.0f, -10.0f * (t - 1.0f)));
     }

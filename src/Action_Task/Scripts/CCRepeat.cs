@@ -92,8 +92,14 @@ public class CCRepeatForever : CCActionInterval
 
         if (m_pInnerAction.isDone())
         {
+            float left = m_pInnerAction.elapsed - m_pInnerAction.duration;
             m_pInnerAction.stop();
             m_pInnerAction.startWithTarget(m_pTarget);
+
+            if (left > 0.0f && m_pInnerAction.duration > 0.0f)
+            {
+                m_pInnerAction.step(left);
+            }
         }
     }
 
