@@ -38,7 +38,8 @@ public class BattleTests : World
 		Assert.Single(Engine.rootObjects.SelectMany(r => r.GetComponentsInChildren<MonoCharacter>()));
 		Assert.True(Engine.Find("cubeMaskObj").activeSelf);
 		int exp = data.player.TalentExp;
-		for (int turn = 0; turn < 10 && PlayerTurn(); turn++) Assert.True(Host.Tap("Attack"));
+		// Attack tapped at every frame, also as each turn opens, before the aim is chosen
+		Assert.True(RunUntil(() => { Host.Tap("Attack"); return Engine.Find("Result").activeSelf; }));
 		Engine.Run(6);
 		Assert.Equal(GameSystem.GetText("TEXT_BATTLE_VICTORY"), Shown("victoryLabel"));
 		Assert.Equal(exp + 3 * GameSystem.GetRoleData(102).exp, GameSystem.CurrentData.player.TalentExp);

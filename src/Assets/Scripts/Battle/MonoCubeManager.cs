@@ -52,10 +52,10 @@ public class MonoCubeManager : MonoBehaviour
         return commandWindow.isOpening();
     }
 
-    // the board waits while a window or a tutorial covers it
+    // the board waits for MonoBattle's aim, and while a window or a tutorial covers it
     bool isCovered()
     {
-        return callback == null || isAnyWindowOpening() || battleUI.isPlayingTutorial();
+        return callback == null || !MonoBattle.Battle.aimTask.gameObject.activeSelf || isAnyWindowOpening() || battleUI.isPlayingTutorial();
     }
 
     public void openMonsterInfo(RoleProperty monster)
