@@ -101,7 +101,9 @@ namespace ElementalCraft.Host
 				cube.rootWidget = cube.gameObject.AddComponent<UIWidget>();
 				cube.elements = Enumerable.Range(0, 4).Select(e => Host.Child<UIWidget>(cube.transform, "Element" + e)).ToArray();
 				cube.cubeTouch = Host.Touch(cube.gameObject, 100, 100);
-				return Host.Fill(cube);
+				Host.Fill(cube);
+				foreach (UIWidget mark in new[] { cube.selectedWidget, cube.errorWidget, cube.lineWidget }) mark.gameObject.SetActive(false);
+				return cube;
 			}).ToArray();
 			manager.spellButtonObj = Host.Child(manager.transform, "Spells", new Vector3(400, 100, 0));
 			manager.skillButtonObj = Host.Child(manager.transform, "Skills", new Vector3(400, 0, 0));

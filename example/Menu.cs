@@ -17,12 +17,16 @@ namespace ElementalCraft.Host
 			tab.rootWidget = tab.gameObject.AddComponent<UIWidget>();
 			tab.itemTouch = Host.Touch(tab.gameObject, 400, 60);
 			Host.Fill(tab);
+			tab.countLabel.transform.SetParent(tab.countObj.transform, false);
 			menu.functionItemPrototype = tab;
 			menu.menuPages = new PageLevel[] { BuildStagePage(menu.transform), BuildTalentPage(menu.transform), BuildSystemPage(menu.transform) };
 			Host.Fill(menu);
 			foreach (var f in typeof(MonoMenu).GetFields())
 				if (f.Name.StartsWith("tutorial") && f.Name != "tutorialRootWidget")
 					((f.GetValue(menu) as Component)?.gameObject ?? (GameObject)f.GetValue(menu)).transform.SetParent(menu.tutorialRootWidget.transform, false);
+			menu.tutorialTalent01Label.transform.SetParent(menu.tutorialTalent01Obj.transform, false);
+			menu.tutorialTalent02Label.transform.SetParent(menu.tutorialTalent02Obj.transform, false);
+			menu.tutorialDifficultyLabel.transform.SetParent(menu.tutorialDifficultyObj.transform, false);
 			Host.Touch(menu.tutorialTouch.gameObject, Screen.width, Screen.height).name = "Tutorial";
 			menu.tutorialRootWidget.gameObject.SetActive(false);
 		}

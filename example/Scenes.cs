@@ -66,6 +66,7 @@ namespace ElementalCraft.Host
 			Host.Touch(home.optionLoginHintTouch.gameObject, 400, 40).name = "LoginHint";
 			home.optionLoginHintTouch.transform.localPosition = new Vector3(0, -100, 0);
 			home.backButtonObj.name = "Back";
+			home.backButtonLabel.transform.SetParent(home.backButtonObj.transform, false);
 			foreach (GameObject go in new[] { home.backButtonObj, home.pageSettingObj, home.pageStaffObj }) go.AddComponent<UIWidget>();
 			// the credits scroll up inside the clip panel, the staff touch area over it
 			GameObject credits = Host.Child(home.staffClipPanel.transform, "Credits");
@@ -82,6 +83,9 @@ namespace ElementalCraft.Host
 		public static MonoPopup Popup(Transform parent)
 		{
 			MonoPopup popup = Host.Fill(Host.Child<MonoPopup>(parent, "Popup"));
+			popup.btnYesLabel.transform.SetParent(popup.yesButton.transform, false);
+			popup.btnNoLabel.transform.SetParent(popup.noButton.transform, false);
+			popup.btnOKLabel.transform.SetParent(popup.okButton.transform, false);
 			return popup;
 		}
 

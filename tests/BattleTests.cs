@@ -98,7 +98,9 @@ public class BattleTests : World
 		Assert.Equal(MonoCommandItem.SPELL_SELECTED, MonoCubeManager.Manager.checkSpellState("earth"));
 
 		Lay(4, 0, 0, 0, 0);
+		Assert.DoesNotContain(cubes, c => c.errorWidget.gameObject.activeSelf);
 		Assert.True(Host.Drag("Cube4", 330, 0));
+		Engine.Frame();
 		Assert.Equal(new[] { true, true, true, true }, cubes.Skip(4).Take(4).Select(c => c.errorWidget.gameObject.activeSelf));
 		Assert.Equal(0, cubes[4].cubeSerial);
 
