@@ -13,6 +13,11 @@ namespace ElementalCraft.Host
 				Scenes.RunActionExample(args.Length > 1 ? float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture) : 25f);
 				return 0;
 			}
+			if (args.Length > 0 && args[0] == "components")
+			{
+				Scenes.RunComponentExample(3);
+				return 0;
+			}
 			string save = Environment.GetEnvironmentVariable("ELEMENTALCRAFT_SAVE") ?? Path.Combine(Environment.CurrentDirectory, "elementalcraft-save.json");
 			Debug.logger = s => Console.Error.WriteLine(s);
 			Host.Start(save, "Init");

@@ -45,48 +45,23 @@ public class ListTests : World
 		Assert.True(rows[9].gameObject.activeSelf);
 	}
 
-	class Named : GMenuList.IDataItem { public int index; }
-
-	// the code's own test item, which also keeps the data it is given
-	class Slot : NGUIScrollView.ScrollItemForTest
-	{
-		public int shown = -1;
-		public override void setItemData(GMenuList.IDataItem data) { shown = ((Named)data).index; }
-	}
-
-	static Slot SlotObject(Transform parent, string name)
-	{
-		Slot slot = Host.Child<Slot>(parent, name);
-		slot.gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 50, 1);
-		return slot;
-	}
-
 	[Fact]
 	public void ARecyclingListGivesEachVisibleItemItsDataAsItScrollsAfterItsDefaultItems()
 	{
-		GameObject scene = new GameObject("Scroll");
+		GameObject scene = new GameObject("Scene");
 		scene.SetActive(false);
-		UIScrollView scrollView = scene.AddComponent<UIScrollView>();
-		UIPanel panel = scrollView.gameObject.AddComponent<UIPanel>();
-		panel.baseClipRegion = new Vector4(0, 0, 200, 200);
-		GameObject start = Host.Child(scrollView.transform, "Start", new Vector3(0, 75, 0));
-		NGUIScrollView list = scrollView.gameObject.AddComponent<NGUIScrollView>();
-		list.scrollView = scrollView;
-		list.startPositionObj = start;
-		list.prototypeItem = SlotObject(scrollView.transform, "Item");
-		list.defaultItemObjs = new[] { SlotObject(scrollView.transform, "Header").gameObject };
+		NGUIScrollView list = Scenes.MenuList(scene.transform);
 		scene.SetActive(true);
 		Engine.Frame();
 
-		list.setItemData(Enumerable.Range(0, 20).Select(i => new Named { index = i }).ToArray());
-		Slot[] slots = list.getVisualItems().Cast<Slot>().ToArray();
-		Assert.Equal(Enumerable.Range(0, 7), slots.Select(s => s.shown));
-		Assert.Equal(75 - 50 * 3, slots[3].transform.position.y);
+		list.setItemData(Enumerable.Range(0, 20).Select(i => new Entry { text = i.ToString() }).ToArray());
+		NGUIScrollView.ScrollItem[] items = list.getVisualItems();
+		Assert.Equal(Enumerable.Range(0, 7).Select(i => i.ToString()), items.Select(i => i.GetComponent<UILabel>().text));
+		Assert.Equal(75 - 50 * 3, items[3].transform.position.y);
 
-		scrollView.transform.position = new Vector3(0, 150, 0);
+		list.scrollView.transform.position = new Vector3(0, 150, 0);
 		Engine.Frame();
-		slots = list.getVisualItems().Cast<Slot>().ToArray();
-		Assert.Equal(new[] { 0, 2, 3, 4, 5, 6, 7 }, slots.Select(s => s.shown));
+		Assert.Equal(new[] { "0", "2", "3", "4", "5", "6", "7" }, list.getVisualItems().Select(i => i.GetComponent<UILabel>().text));
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ElementalCraft.Host;
 using UnityEngine;
 using Xunit;
 
@@ -36,15 +37,21 @@ public class MotionTests : World
 		Assert.NotEqual(new Vector3(10, 6, -8), follower.transform.position);
 		Engine.Run(0.2f);
 		Assert.True(new Vector3(10, 6, -8) == follower.transform.position);
+
+		follower.keepType = GFollower.KeepType.Distance;
+		follower.smoothType = GFollower.SmoothType.None;
+		target.transform.position = new Vector3(10, 2, 0);
+		Engine.Frame();
+		Assert.Equal(10, Vector3.Distance(target.transform.position, follower.transform.position), 3);
 	}
 
 	[Fact]
 	public void APushMovesByItsVelocityTheDecreaseStopsItAndTheMagnetPullsItInAndCallsBack()
 	{
-		GPhysic body = new GameObject("Body").AddComponent<GPhysic>();
-		body.startPush = new Vector3(50, 0, 0);
-		Engine.Run(0.1f);
+		GPhysic body = Scenes.Physic(null);
+		Engine.Frame(0.02f);
 		Assert.Equal(new Vector3(1, 0, 0), body.GetVelocity());
+		Assert.Equal(1, body.transform.position.x, 3);
 		float x = body.transform.position.x;
 		Engine.Frame(0.02f);
 		Assert.Equal(x + 1, body.transform.position.x, 3);
@@ -70,8 +77,7 @@ public class MotionTests : World
 	[Fact]
 	public void ARecordedPathGivesPointsAndAnglesAlongIt()
 	{
-		GPathRecorder recorder = new GameObject("Walker").AddComponent<GPathRecorder>();
-		recorder.pathAccuracyLength = 1;
+		GPathRecorder recorder = Scenes.PathRecorder(null);
 		Engine.Frame();
 		recorder.startRecordPath();
 		for (int i = 1; i <= 10; i++)

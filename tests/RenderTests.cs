@@ -9,12 +9,7 @@ public class RenderTests : World
 	[Fact]
 	public void TheRibbonMeshFollowsItsNodesAndTheWaveMovesTheFreeNodes()
 	{
-		GCurveRenderer curve = new GameObject("Curve").AddComponent<GCurveRenderer>();
-		curve.nodes = new[]
-		{
-			new GCurveRenderer.Node { position = new Vector2(0, 0), lineWidth = 10, color = Color.white },
-			new GCurveRenderer.Node { position = new Vector2(0, 100), lineWidth = 10, color = Color.black, connectPointNumber = 1, controlPoint = new Vector2(0.5f, 0.5f) },
-		};
+		GCurveRenderer curve = Scenes.Curve(null);
 		curve.updateMesh();
 		Mesh mesh = curve.GetComponent<MeshFilter>().mesh;
 		Assert.Equal(new[] { new Vector3(-5, 0, 0), new Vector3(5, 0, 0), new Vector3(5, 50, 0), new Vector3(-5, 50, 0), new Vector3(-5, 100, 0), new Vector3(5, 100, 0) }, mesh.vertices);
@@ -22,10 +17,6 @@ public class RenderTests : World
 		Assert.Equal(new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 0.5f), new Vector2(0, 0.5f), new Vector2(0, 1), new Vector2(1, 1) }, mesh.uv);
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1), mesh.colors[2]);
 
-		curve.swingType = GCurveRenderer.SwingType.Wave;
-		curve.isStartNodeConstrained = true;
-		curve.duration = 2;
-		curve.radius = 20;
 		for (int frame = 0; frame < 75; frame++) Engine.Frame();
 		Assert.Equal(new Vector2(0, 0), curve.nodes[0].position);
 		Assert.Equal(-20, curve.nodes[1].position.x, 0);
@@ -35,11 +26,9 @@ public class RenderTests : World
 	[Fact]
 	public void AnImageIsAQuadTheSizeOfItsTextureOrItsCustomSizeAtItsPivot()
 	{
-		GameObject go = new GameObject("Image");
-		GImage image = go.AddComponent<GImage>();
-		image.adjust = GImage.Adjust.LeftBottom;
-		image.setImage(new Texture2D(64, 32, TextureFormat.ARGB32, false));
-		Mesh mesh = go.GetComponent<MeshFilter>().mesh;
+		GImage image = Scenes.Image(null);
+		Engine.Frame();
+		Mesh mesh = image.GetComponent<MeshFilter>().mesh;
 		Assert.Equal(new[] { new Vector3(0, 32, 0), new Vector3(0, 0, 0), new Vector3(64, 0, 0), new Vector3(64, 32, 0) }, mesh.vertices);
 		Assert.Equal(new[] { 0, 3, 1, 3, 2, 1 }, mesh.triangles);
 
@@ -54,19 +43,13 @@ public class RenderTests : World
 	[Fact]
 	public void TheOrthographicSizeFollowsTheFillTypeAndAnchorsGoToTheEdges()
 	{
-		GameObject go = new GameObject("Camera");
-		go.AddComponent<Camera>().orthographic = true;
-		GameObject corner = new GameObject("Corner");
-		GOrthographic ortho = go.AddComponent<GOrthographic>();
-		ortho.targetResolution = new Vector2(960, 640);
-		ortho.anchorSettings = new[] { new GOrthographic.AnchorSetting { anchor = GOrthographic.Anchor.TopRight, anchorTarget = corner } };
-		ortho.fillType = GOrthographic.FillType.FillWidth;
+		GOrthographic ortho = Scenes.Orthographic(null);
 		ortho.refreshOrtho();
-		Assert.Equal(270, go.GetComponent<Camera>().orthographicSize, 2);
-		Assert.Equal(new Vector3(480, 270, 0), corner.transform.position);
+		Assert.Equal(270, ortho.GetComponent<Camera>().orthographicSize, 2);
+		Assert.Equal(new Vector3(480, 270, 0), ortho.anchorSettings[0].anchorTarget.transform.position);
 		ortho.fillType = GOrthographic.FillType.FillHeightWhenLargerThanAspect;
 		ortho.refreshOrtho();
-		Assert.Equal(320, go.GetComponent<Camera>().orthographicSize, 2);
+		Assert.Equal(320, ortho.GetComponent<Camera>().orthographicSize, 2);
 		Assert.Equal(1280f * 320 / 360, ortho.getWidth(), 2);
 	}
 
@@ -75,12 +58,9 @@ public class RenderTests : World
 	{
 		Camera target = Host.MainCamera();
 		target.rect = new Rect(0.5f, 0, 0.5f, 1);
-		GCameraClipping parent = new GameObject("Clip").AddComponent<GCameraClipping>();
-		parent.clippingTarget = target;
-		parent.clippingSize = new Vector2(160, 180);
-		GCameraClipping child = Host.Child<GCameraClipping>(parent.transform, "Inner", new Vector3(80, 0, 0));
-		child.clippingTarget = target;
-		child.clippingSize = new Vector2(160, 180);
+		GCameraClipping parent = Scenes.Clipping(null, target);
+		GCameraClipping child = Scenes.Clipping(parent.transform, target);
+		child.transform.localPosition = new Vector3(80, 0, 0);
 		Engine.Frame();
 		Rect r = parent.clippingCamera.rect;
 		Assert.Equal(new[] { 0.6875f, 0.375f, 0.125f, 0.25f }, new[] { r.x, r.y, r.width, r.height }.Select(v => (float)System.Math.Round(v, 4)));

@@ -1,31 +1,11 @@
 using System.Linq;
+using ElementalCraft.Host;
 using UnityEngine;
 using Xunit;
 
 // GDialogue drawn through GDialogueDynamicFont: 10-pixel characters, ASCII 6 wide, CJK 10 wide
 public class TextTests : World
 {
-	GDialogue Dialogue(string text, bool typing)
-	{
-		TextMesh prefab = new GameObject("Glyphs").AddComponent<TextMesh>();
-		prefab.font = new Font();
-		prefab.fontSize = 10;
-		prefab.characterSize = 10;
-		GDialogue dialogue = new GameObject("Dialogue").AddComponent<GDialogue>();
-		GDialogueDynamicFont font = dialogue.gameObject.AddComponent<GDialogueDynamicFont>();
-		font.textFontPrefab = prefab;
-		dialogue.dialogueFont = font;
-		dialogue.dialogueSize = new Vector2(60, 100);
-		dialogue.dialogueAdjust = GDialogue.Adjust.Left;
-		dialogue.dialogueAlign = GDialogue.Align.Top;
-		dialogue.keyWordDefines = new[] { new GDialogue.KeyWordDefine { tagHeader = "<k>", tagFooter = "</k>", keyWordColor = Color.red } };
-		dialogue.useTyping = typing;
-		dialogue.typeTimePerWord = 0.1f;
-		dialogue.contentText = text;
-		dialogue.autoSetContentText = true;
-		return dialogue;
-	}
-
 	static string[] Drawn(GDialogue dialogue)
 	{
 		return dialogue.GetComponentsInChildren<TextMesh>().Select(t => t.text + "@" + t.transform.localPosition.x + "," + t.transform.localPosition.y + (t.color == Color.red ? " red" : "")).ToArray();
@@ -34,7 +14,7 @@ public class TextTests : World
 	[Fact]
 	public void TextIsSplitColouredWrappedAndDrawnClipByClip()
 	{
-		GDialogue dialogue = Dialogue("hi <k>fire</k> go[/br]你好你好你好你好", false);
+		GDialogue dialogue = Scenes.Dialogue(null, "hi <k>fire</k> go[/br]你好你好你好你好", false);
 		Engine.Frame();
 		Assert.Equal(3, dialogue.getLineCount());
 		Assert.Equal(new[] { "hi @-30,50", "fire@-12,50 red", " go@12,50", "你好你好你好@-30,40", "你好@-30,30" }, Drawn(dialogue));
@@ -44,7 +24,7 @@ public class TextTests : World
 	public void TheTypewriterShowsAWordAtATimeAcrossABlankLineThenSendsItsEndMessage()
 	{
 		Recorder recorder = new GameObject("Recorder").AddComponent<Recorder>();
-		GDialogue dialogue = Dialogue("ab[/br][/br]c", true);
+		GDialogue dialogue = Scenes.Dialogue(null, "ab[/br][/br]c", true);
 		dialogue.typeEndListener = recorder.gameObject;
 		dialogue.typeEndCallback = "onClick";
 		Engine.Frame();

@@ -147,9 +147,7 @@ public class TouchTests : World
 	public void TheStickGivesAngleAndDistanceFromItsCentreOrFromWhereTheFingerCameIn()
 	{
 		Host.MainCamera();
-		GTouchStick stick = Area<GTouchStick>("Stick", Vector3.zero, 200, 200);
-		stick.stickMaxRadius = 50;
-		stick.stickDeadZone = 5;
+		GTouchStick stick = Scenes.Stick(null);
 		Engine.Frame();
 
 		Engine.Press(640 + 30, 360);

@@ -28,12 +28,6 @@ namespace UnityEngine
 		public static void Frame(float dt = frameTime)
 		{
 			Time.Advance(dt);
-			fixedAccumulator += dt;
-			while (fixedAccumulator >= Time.fixedDeltaTime)
-			{
-				fixedAccumulator -= Time.fixedDeltaTime;
-				foreach (MonoBehaviour b in Running()) Call(b, "FixedUpdate");
-			}
 			List<MonoBehaviour> list = Running();
 			foreach (MonoBehaviour b in list)
 			{
@@ -42,6 +36,12 @@ namespace UnityEngine
 					b.m_Started = true;
 					if (Call(b, "Start") is IEnumerator routine) b.StartCoroutine(routine);
 				}
+			}
+			fixedAccumulator += dt;
+			while (fixedAccumulator >= Time.fixedDeltaTime)
+			{
+				fixedAccumulator -= Time.fixedDeltaTime;
+				foreach (MonoBehaviour b in Running()) Call(b, "FixedUpdate");
 			}
 			foreach (MonoBehaviour b in list) if (b.m_Started && Live(b)) Call(b, "Update");
 			foreach (Coroutine co in coroutines.ToArray()) StepCoroutine(co);

@@ -82,7 +82,7 @@ public class GFollower : MonoBehaviour
 				break;
 			case KeepType.Distance:
 				Vector3 transToFollow=(isUseWorldSpace()?transform.position:transform.localPosition)-followPosition;
-				transToFollow.y=followPosition.y;
+				transToFollow.y=0;
 				
 				float disKeep=distanceKeep<distanceUp?distanceKeep:distanceUp;
 				float sideDis=Mathf.Pow(distanceKeep,2)-Mathf.Pow(disKeep,2);
