@@ -175,7 +175,9 @@ public class ActionTests : World
 		Near(new Vector3(2, 0, 0), go.transform.localPosition);
 
 		task.Run("Spin");
-		Engine.Run(0.5f);
+		Engine.Run(0.25f);
+		task.Run("Spin");
+		Engine.Run(0.25f);
 		task.Stop("Spin");
 		float z = go.transform.localEulerAngles.z;
 		Engine.Run(0.5f);

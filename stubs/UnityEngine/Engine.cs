@@ -297,7 +297,9 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
+		static float s_Realtime;
+		// Unity refuses this in a MonoBehaviour's constructor: call it in Awake or Start
+		public static float realtimeSinceStartup { get { if (GameObject.s_Constructing != null) throw new InvalidOperationException("realtimeSinceStartup is not allowed to be called from a MonoBehaviour constructor"); return s_Realtime; } private set { s_Realtime = value; } }
 		public static float timeSinceLevelLoad { get { return time; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1;

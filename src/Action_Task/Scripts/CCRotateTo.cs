@@ -32,6 +32,11 @@ public class CCRotateTo : CCActionInterval
         base.startWithTarget(pTarget);
         GameObject m_target = (actualTarget == null) ? pTarget : actualTarget;
 
+        if (m_target == null)
+        {
+            return;
+        }
+
         m_fStartAngle = (m_Coord == CCCoordinate.World) ? m_target.transform.eulerAngles : m_target.transform.localEulerAngles;
         m_fDiffAngle = new Vector3(Mathf.DeltaAngle(m_fStartAngle.x, m_fDstAngle.x),
                                    Mathf.DeltaAngle(m_fStartAngle.y, m_fDstAngle.y),

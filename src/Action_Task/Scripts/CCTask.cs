@@ -157,6 +157,7 @@ public class CCTask : MonoBehaviour, ISerializationCallbackReceiver
 			                           );
 		}
 		
+		Stop(name);
 		runningActions.Add(name, action);
 		action.tag = tag;
 		CocosAction.RunAction(gameObject, action);

@@ -11,6 +11,10 @@ public class CocosAction : MonoBehaviour
 	private CocosAction()
 	{
 		actionsList = new ArrayList();
+	}
+
+	private void Awake()
+	{
 		realTimeStamp = Time.realtimeSinceStartup;
 	}
 

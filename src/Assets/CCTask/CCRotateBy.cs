@@ -42,6 +42,11 @@ public class CCRotateBy : CCActionInterval
         base.startWithTarget(pTarget);
         GameObject m_target = (actualTarget == null) ? pTarget : actualTarget;
 
+        if (m_target == null)
+        {
+            return;
+        }
+
         switch (m_Coord)
         {
             case CCCoordinate.Local:

@@ -26,7 +26,7 @@ public class CCuGUIAlphaTo : CCActionInterval
             this.allGraphicTargets = new [] { targetObj.GetComponent<Graphic>() };
         }
         this.fromAlpha = from == -1 ?
-            (allGraphicTargets[0] == null ? 0 : allGraphicTargets[0].color.a)
+            (allGraphicTargets.Length == 0 || allGraphicTargets[0] == null ? 0 : allGraphicTargets[0].color.a)
                 : from;
         this.toAlpha = to;
         this.useCurrentFrom = from == -1;
@@ -73,7 +73,7 @@ public class CCuGUIAlphaTo : CCActionInterval
     {
         base.startWithTarget(pTarget);
         if (this.useCurrentFrom) {
-            this.fromAlpha = allGraphicTargets[0] == null ? 0 : allGraphicTargets[0].color.a;
+            this.fromAlpha = allGraphicTargets.Length == 0 || allGraphicTargets[0] == null ? 0 : allGraphicTargets[0].color.a;
         }
         CCuGUI.SetAlpha(this.allGraphicTargets, this.fromAlpha);
     }

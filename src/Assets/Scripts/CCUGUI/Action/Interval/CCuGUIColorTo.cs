@@ -27,7 +27,7 @@ public class CCuGUIColorTo : CCActionInterval
             this.allGraphicTargets = new [] { targetObj.GetComponent<Graphic>() };
         }
         this.fromColor = useCurrent == true ?
-            (allGraphicTargets[0] == null ? Color.white : allGraphicTargets[0].color)
+            (allGraphicTargets.Length == 0 || allGraphicTargets[0] == null ? Color.white : allGraphicTargets[0].color)
                 : from;
         this.toColor = to;
         this.useCurrentFrom = useCurrent;
@@ -74,7 +74,7 @@ public class CCuGUIColorTo : CCActionInterval
     {
         base.startWithTarget(pTarget);
         if (this.useCurrentFrom) {
-            this.fromColor = allGraphicTargets[0] == null ? Color.white : allGraphicTargets[0].color;
+            this.fromColor = allGraphicTargets.Length == 0 || allGraphicTargets[0] == null ? Color.white : allGraphicTargets[0].color;
         }
         CCuGUI.SetColor(this.allGraphicTargets, this.fromColor);
     }

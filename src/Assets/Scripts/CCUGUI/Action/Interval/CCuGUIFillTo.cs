@@ -71,6 +71,9 @@ public class CCuGUIImageFillTo : CCActionInterval
 
     public override void update(float time)
     {
+        if (imageTarget == null) {
+            return;
+        }
         float currentFill = Mathf.Lerp(this.fromFill, this.toFill, time);
         imageTarget.fillAmount = currentFill;
     }
