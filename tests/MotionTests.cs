@@ -59,6 +59,10 @@ public class MotionTests : World
 		body.SetDecrease(2500, 0, 0);
 		Engine.Run(1);
 		Assert.Equal(Vector3.zero, body.GetVelocity());
+		body.SetDecreaseForTime(1, 1, 1, 1);
+		body.SetDecreaseForTime(2, 2, 2, 1);
+		Engine.Run(1.1f);
+		Assert.Equal(new Vector3(2500, 0, 0), body.GetDecrease());
 
 		Recorder recorder = new GameObject("Recorder").AddComponent<Recorder>();
 		GameObject magnet = new GameObject("Magnet");

@@ -61,11 +61,15 @@ public class RenderTests : World
 		GCameraClipping parent = Scenes.Clipping(null, target);
 		GCameraClipping child = Scenes.Clipping(parent.transform, target);
 		child.transform.localPosition = new Vector3(80, 0, 0);
+		GCameraClipping wide = Scenes.Clipping(parent.transform, target);
+		wide.clippingSize = new Vector2(320, 360);
 		Engine.Frame();
 		Rect r = parent.clippingCamera.rect;
 		Assert.Equal(new[] { 0.6875f, 0.375f, 0.125f, 0.25f }, new[] { r.x, r.y, r.width, r.height }.Select(v => (float)System.Math.Round(v, 4)));
 		Assert.Equal(90, parent.clippingCamera.orthographicSize, 2);
 		r = child.clippingCamera.rect;
 		Assert.Equal(new[] { 0.75f, 0.375f, 0.0625f, 0.25f }, new[] { r.x, r.y, r.width, r.height }.Select(v => (float)System.Math.Round(v, 4)));
+		r = wide.clippingCamera.rect;
+		Assert.Equal(new[] { 0.6875f, 0.375f, 0.125f, 0.25f }, new[] { r.x, r.y, r.width, r.height }.Select(v => (float)System.Math.Round(v, 4)));
 	}
 }

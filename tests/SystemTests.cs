@@ -31,6 +31,16 @@ public class SystemTests : World
 		Assert.Equal(0.4f, Playing("BGM/field")[0].volume, 1);
 		Engine.Run(0.6f);
 		Assert.False(GAudio.IsBGMPlaying());
+		GAudio.PlayBGM("BGM/field");
+		GAudio.StopBGM(1);
+		Engine.Run(0.5f);
+		GAudio.PlayBGM("BGM/theme");
+		Engine.Run(1);
+		Assert.Equal(0.8f, Playing("BGM/theme")[0].volume);
+		GAudio.PlayBGM("BGM/theme", 2, recorder.gameObject, "onMessage");
+		GAudio.StopBGM();
+		Engine.Run(3);
+		Assert.Single(recorder.calls, c => c.StartsWith("message"));
 
 		GAudio.PlaySFX("SFX/rain", true);
 		GAudio.PlaySFX("SFX/rain", true);

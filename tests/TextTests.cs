@@ -27,6 +27,7 @@ public class TextTests : World
 		GDialogue dialogue = Scenes.Dialogue(null, "ab[/br][/br]c", true);
 		dialogue.typeEndListener = recorder.gameObject;
 		dialogue.typeEndCallback = "onClick";
+		dialogue.setDialogueOpacity(1);
 		Engine.Frame();
 		Assert.True(dialogue.isTypeWriting());
 		Assert.Equal(new[] { "a@-30,50" }, Drawn(dialogue));

@@ -135,6 +135,9 @@ public class TouchTests : World
 		Assert.Equal(600, content.transform.localPosition.y, 1);
 		scroll.setAnchorScrollY(0.5f);
 		Assert.Equal(0.5f, scroll.getAnchorScrollY(), 3);
+		scroll.scrollReverseY = true;
+		scroll.alignRange();
+		Assert.Equal(-300, content.transform.localPosition.y, 1);
 
 		scroll.usePinchZoom = true;
 		scroll.zoomSpringAction = false;

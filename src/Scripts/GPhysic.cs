@@ -151,7 +151,7 @@ public class GPhysic : MonoBehaviour
 	
 	public void SetDecreaseForTime(float dx,float dy,float dz,float time)
 	{
-		decreaseStamp=decrease;
+		if(decreaseTempTimeCount<0)decreaseStamp=decrease;
 		this.SetDecrease(dx,dy,dz);
 		decreaseTempTime=time;
 		decreaseTempTimeCount=0;
@@ -243,9 +243,7 @@ public class GPhysic : MonoBehaviour
 			if(isWorldSpace || transform.parent==null){
 				realAmount=amount;
 			}else{
-				realAmount=new Vector3(amount.x*transform.lossyScale.x,
-				amount.y*transform.lossyScale.y,
-				amount.z*transform.lossyScale.z);
+				realAmount=transform.parent.TransformVector(amount);
 			}
 			
 			characterController.Move(realAmount);

@@ -96,6 +96,7 @@ namespace UnityEngine
 			return new Vector3(m_LocalScale.x == 0 ? 0 : v.x / m_LocalScale.x, m_LocalScale.y == 0 ? 0 : v.y / m_LocalScale.y, m_LocalScale.z == 0 ? 0 : v.z / m_LocalScale.z);
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - position; }
 
 		// relative to self, as Unity's default Space.Self
 		public void Translate(Vector3 translation) { position = position + rotation * translation; }

@@ -68,6 +68,11 @@ public class GDialogueDynamicFont : GDialogue.Font
 
     public override void setDrawTextOpacity(float alpha)
     {
+        if (textFontPool == null)
+        {
+            return;
+        }
+
         for (int i = 0; i < textFontPool.Count; i++)
         {
             TextMesh text = (TextMesh)textFontPool[i];

@@ -32,6 +32,8 @@ public class GFollower : MonoBehaviour
 	public SmoothType smoothType;
 	public float smoothMove=1f;
 	public float smoothRotate=1f;
+	private Vector3 smoothMoveVelocity;
+	private Vector3 smoothRotateVelocity;
 	
 	public KeepType keepType;
 	public Vector3 relativeKeep=new Vector3(0,6,-8);
@@ -121,8 +123,7 @@ public class GFollower : MonoBehaviour
 				finalPosition=Vector3.Slerp(self,finalPosition,smoothMove*Time.deltaTime);
 				break;
 			case SmoothType.SmoothDamp:
-				Vector3 velocity=Vector3.zero;
-				finalPosition=Vector3.SmoothDamp(self,finalPosition,ref velocity,smoothMove);
+				finalPosition=Vector3.SmoothDamp(self,finalPosition,ref smoothMoveVelocity,smoothMove);
 				break;
 			}
 			#endregion
@@ -162,8 +163,7 @@ public class GFollower : MonoBehaviour
 					transform.forward=Vector3.Lerp(transform.forward,lookatDir,smoothRotate*Time.deltaTime);
 					break;
 				case SmoothType.SmoothDamp:
-					Vector3 velocity=Vector3.zero;
-					transform.forward=Vector3.SmoothDamp(transform.forward,lookatDir,ref velocity,smoothRotate);
+					transform.forward=Vector3.SmoothDamp(transform.forward,lookatDir,ref smoothRotateVelocity,smoothRotate);
 					break;
 				}
 			}

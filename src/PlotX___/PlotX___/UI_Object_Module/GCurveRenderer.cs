@@ -196,7 +196,7 @@ public class GCurveRenderer : MonoBehaviour {
 					continue;
 				}
 				float wave = simpleHarmonicMotion(radius, (waveTimeCount - nodesWaveDelay[i]) % duration / duration);
-				Vector2 direction = Quaternion.Euler(0, 0, nodes[i].lineAngle) * Vector2.right;
+				Vector2 direction = Quaternion.Euler(0, 0, cacheNodes[i].lineAngle) * Vector2.right;
 				nodes[i].position = cacheNodes[i].position + direction * wave;
 				float distance = i > 0 ? Vector2.Distance(cacheNodes[i].position, cacheNodes[i - 1].position) : 0;
 				float angle = distance <= 0 ? 0 : -Mathf.Atan2(wave, distance) * Mathf.Rad2Deg;

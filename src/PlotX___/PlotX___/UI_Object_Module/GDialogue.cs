@@ -510,6 +510,7 @@ public class GDialogue : MonoBehaviour {
 		EditLineText outLineText = new EditLineText();
 		
 		string remainText = text;
+		string skippedText = string.Empty;
 		while(true) {
 			int[] headerIndex = findFirstKeyWord(remainText, true);
 			if(headerIndex[0] == -1) {
@@ -523,8 +524,8 @@ public class GDialogue : MonoBehaviour {
 				
 				int[] footerIndex = findFirstKeyWord(findText, false, kIndex);
 				if(footerIndex[0] != -1) {
-					if(head_index != 0) {
-						outLineText.append(remainText.Substring(0, head_index), defaultTextColor);
+					if(skippedText.Length + head_index != 0) {
+						outLineText.append(skippedText + remainText.Substring(0, head_index), defaultTextColor);
 					}
 					outLineText.append(findText.Substring(0, footerIndex[0]), keyWordDefines[footerIndex[1]].keyWordColor);
 					
@@ -532,7 +533,9 @@ public class GDialogue : MonoBehaviour {
 					string nextFindText = findText.Substring(nextFindIndex, findText.Length - nextFindIndex);
 					remainText = nextFindText;
 					text = remainText;
+					skippedText = string.Empty;
 				} else {
+					skippedText += remainText.Substring(0, findIndex);
 					remainText = findText;
 				}
 			}

@@ -96,6 +96,7 @@ public class GAudio : MonoBehaviour
         _audio().bgmSource.volume = _audio().bgmVolume;
 		_audio().bgmSource.loop = true;
 		_audio().bgmSource.Play();
+		_audio().fadeOutTime = 0;
 		_audio().bgmPlaying = key;
 	}
 	/// <summary>
@@ -117,6 +118,7 @@ public class GAudio : MonoBehaviour
         _audio().bgmSource.volume = _audio().bgmVolume;
 		_audio().bgmSource.loop = false;
 		_audio().bgmSource.Play();
+		_audio().fadeOutTime = 0;
 		_audio().bgmPlaying = key;
 	}
 	/// <summary>
@@ -129,6 +131,8 @@ public class GAudio : MonoBehaviour
 			_audio().bgmSource.clip = null;
 			_audio().fadeOutTime = 0;
 			_audio().bgmPlaying = null;
+			_audio().bgmPlayCount = 0;
+			_audio().bgmListener = null;
 		} else {
 			_audio().musicFadeOut(fadeTime);
 		}

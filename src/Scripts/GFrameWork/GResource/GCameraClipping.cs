@@ -200,6 +200,7 @@ public class GCameraClipping : MonoBehaviour
 		if (thisLeft < parentLeft && thisLeft + clippingRange.width > parentLeft) {
 			clippingRange.width -= parentLeft - thisLeft;
 			clippingRange.x = parentLeft - clippingOrigin.x - localPoint.x;
+			thisLeft = parentLeft;
 			cross = true;
 		}
 		if (thisLeft + clippingRange.width > parentLeft + parentClipping.clippingRange.width && thisLeft < parentLeft + parentClipping.clippingRange.width) {
@@ -218,6 +219,7 @@ public class GCameraClipping : MonoBehaviour
 		if (thisBot < parentBot && thisBot + clippingRange.height > parentBot) {
 			clippingRange.height -= parentBot - thisBot;
 			clippingRange.y = parentBot - clippingOrigin.y - localPoint.y;
+			thisBot = parentBot;
 			cross = true;
 		}
 		if (thisBot + clippingRange.height > parentBot + parentClipping.clippingRange.height && thisBot < parentBot + parentClipping.clippingRange.height) {
@@ -261,7 +263,7 @@ public class GCameraClipping : MonoBehaviour
 		if (Application.isPlaying == false) {
 			updateClipping();
 		} 
-		if (clippingRange.width <= 0 || clippingRange.height <= 0) { return; }
+		if (clippingTarget == null || clippingRange.width <= 0 || clippingRange.height <= 0) { return; }
 		Vector3 vx = clippingTarget.transform.right;
 		Vector3 vy = clippingTarget.transform.up;
 		Vector3 origin = transform.position + vx * clippingOrigin.x + vy * clippingOrigin.y;

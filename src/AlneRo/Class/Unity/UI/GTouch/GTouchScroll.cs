@@ -241,8 +241,8 @@ public class GTouchScroll : GTouch
 					targetRelativeStamps[i] +
 					(targetPositionStamps[i] - targetRelativeStamps[i]) * anchorScale +
 					new Vector3(
-					scrollTargets[i].scrollRate * anchorPoint.x + zoomOffset.x,
-					scrollTargets[i].scrollRate * anchorPoint.y + zoomOffset.y, 0);
+					scrollTargets[i].scrollRate * (scrollReverseX ? -anchorPoint.x : anchorPoint.x) + zoomOffset.x,
+					scrollTargets[i].scrollRate * (scrollReverseY ? -anchorPoint.y : anchorPoint.y) + zoomOffset.y, 0);
 			}
 		}
 	}
