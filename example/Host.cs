@@ -182,16 +182,17 @@ namespace ElementalCraft.Host
 					break;
 				case "drag":
 					string[] d = arg.Split(' ');
-					if (d.Length < 3 || !Drag(d[0], float.Parse(d[1], CultureInfo.InvariantCulture), float.Parse(d[2], CultureInfo.InvariantCulture)))
+					if (d.Length < 3 || !Drag(string.Join(" ", d, 0, d.Length - 2), float.Parse(d[d.Length - 2], CultureInfo.InvariantCulture), float.Parse(d[d.Length - 1], CultureInfo.InvariantCulture)))
 						output.WriteLine("(nothing to drag named " + arg + ")");
 					break;
 				case "hold":
 					string[] h = arg.Split(' ');
-					GameObject held = h.Length == 2 ? Target(h[0]) : null;
+					float seconds = 0;
+					GameObject held = h.Length >= 2 && float.TryParse(h[h.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) ? Target(string.Join(" ", h, 0, h.Length - 1)) : null;
 					if (held == null) { output.WriteLine("(nothing to hold named " + arg + ")"); break; }
 					Vector2 p = ScreenPoint(held);
 					Engine.Press(p.x, p.y);
-					Engine.Run(float.Parse(h[1], CultureInfo.InvariantCulture));
+					Engine.Run(seconds);
 					Engine.Release(p.x, p.y);
 					Engine.Frame();
 					break;

@@ -55,7 +55,7 @@ public class MonoBattle : MonoBehaviour {
 		}
 	}
 
-	void OnApplicationFocus(bool paused) {
+	void OnApplicationPause(bool paused) {
 		if(paused){
 			GameSystem.SaveFile();
 		}

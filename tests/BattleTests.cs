@@ -186,6 +186,7 @@ public class BattleTests : World
 	{
 		EnterBattle(Save(5));
 		MonoCharacter monster = Engine.Find("Monster(Clone)").GetComponent<MonoCharacter>();
+		monster.effectSettings = new[] { new MonoCharacter.Effect { actionKey = "Attack" }, new MonoCharacter.Effect { actionKey = "Walk" } };
 		monster.ChangeAction("Attack", 1);
 		Engine.Run(1);
 		Assert.Equal("Attack", monster.CurrentAction);

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using ElementalCraft.Host;
 using UnityEngine;
@@ -35,6 +36,13 @@ public class HomeTests : World
 		GameSystem.CurrentData = GameSystem.DevelopSaveData;
 		GameSystem.SaveFile();
 		int spells = GameSystem.AutoSaveData.player.getAllSpells().Count;
+		// as an older version saved it, without the tutorial flags
+		Hashtable file = (Hashtable)JSON.JsonDecode(PlayerPrefs.GetString("GameSave"));
+		Hashtable autoSave = (Hashtable)JSON.JsonDecode((string)file["auto_save"]);
+		autoSave.Remove("tutorialFlags");
+		file["auto_save"] = JSON.JsonEncode(autoSave);
+		PlayerPrefs.SetString("GameSave", JSON.JsonEncode(file));
+		PlayerPrefs.Save();
 		BootToHome();
 		Assert.True(Host.Tap("New game"));
 		Engine.Run(0.6f);

@@ -244,6 +244,7 @@ namespace UnityEngine
 		public string text { get; set; }
 		public bool active { get; set; }
 		public bool done { get; private set; }
+		public bool wasCanceled { get; private set; }
 		public static TouchScreenKeyboard Open(string text) { return current = new TouchScreenKeyboard { text = text, active = true }; }
 		public static void Type(string text)
 		{

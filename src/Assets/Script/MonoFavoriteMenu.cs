@@ -107,6 +107,7 @@ public class MonoFavoriteMenu : MonoBehaviour
             data.currentGraph.copyGraph(data.favoriteGraphs[tempItem.itemIndex]);
             pageTalent.refreshTalentGraph();
             close();
+            return;
         }
 
         menuState = STATE_UPDATE;
@@ -179,7 +180,7 @@ public class MonoFavoriteMenu : MonoBehaviour
     {
         if (keyboard != null)
         {
-            if (keyboard.done) {
+            if (keyboard.done && !keyboard.wasCanceled) {
                 string name = keyboard.text;
                 tempItem.setFavoriteName(name);
                 GameSystem.CurrentData.favoriteGraphs[tempItem.itemIndex].name = name;

@@ -260,7 +260,7 @@ public class SaveData
             }
         }
 
-        progressParse = GUtil.ToArrayList(table["tutorialFlags"]);
+        progressParse = GUtil.ToArrayList(table["tutorialFlags"]) ?? new ArrayList();
         tutorialFlags = new bool[Mathf.Max(progressParse.Count, 8)];
         for (int i = 0; i < progressParse.Count; i++) {
             tutorialFlags[i] = GUtil.ToBool(progressParse[i]);

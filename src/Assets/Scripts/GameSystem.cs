@@ -939,5 +939,19 @@ public class GameSystem : MonoBehaviour {
 
     private void onSavedGameWritten(SavedGameRequestStatus status, ISavedGameMetadata game)
     {
+        // a commit closes the snapshot: open it again for the next save
+        gameMetaData = null;
+        PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution("ElementalCraftGameData",
+                DataSource.ReadCacheOrNetwork,
+                ConflictResolutionStrategy.UseOriginal,
+                onSavedGameReopened);
+    }
+
+    private void onSavedGameReopened(SavedGameRequestStatus status, ISavedGameMetadata game)
+    {
+        if (status == SavedGameRequestStatus.Success)
+        {
+            gameMetaData = game;
+        }
     }
 }

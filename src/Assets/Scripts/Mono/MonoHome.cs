@@ -474,6 +474,7 @@ public class MonoHome : MonoBehaviour
 		switch(homePage)
 		{
 		case PAGE_LOAD_DATA:
+		case PAGE_STAFF:
 			if(GameSystem.AndroidBackKey())
 			{
 				backToSelection();

@@ -133,7 +133,7 @@ public class MonoCharacter : GRole
             }
             else
             {
-                effectSettings[i].effectObj.SetActive(false);
+                if (effectSettings[i].effectObj != null) effectSettings[i].effectObj.SetActive(false);
                 effectSettings[i].enableFlag = false;
             }
         }
@@ -160,6 +160,7 @@ public class MonoCharacter : GRole
 
     private void enableEffect(Effect effect)
     {
+        if (effect.effectObj == null) return;
         effect.effectObj.SetActive(true);
         effect.enableFlag = true;
 
