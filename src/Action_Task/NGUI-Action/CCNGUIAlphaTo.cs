@@ -22,14 +22,12 @@ public class CCNGUIAlphaTo : CCActionInterval
 	
 	public static CCNGUIAlphaTo Create(float duration, UIWidget widget, float to)
 	{		
-		CCNGUIAlphaTo alphaTo = new CCNGUIAlphaTo(duration, widget, -1, to);
-		return alphaTo;
+		return new CCNGUIAlphaTo(duration, widget, -1, to);
 	}
 	
 	public static CCNGUIAlphaTo Create(float duration, UIWidget widget, float from, float to)
 	{		
-		CCNGUIAlphaTo alphaTo = new CCNGUIAlphaTo(duration, widget, from, to);
-		return alphaTo;
+		return new CCNGUIAlphaTo(duration, widget, from, to);
 	}
 	
 	public override void startWithTarget(GameObject pTarget)

@@ -22,14 +22,12 @@ public class CCNGUIColorTo : CCActionInterval
 
 	public static CCNGUIColorTo Create(float duration, UIWidget widget, Color to)
 	{		
-		CCNGUIColorTo colorTo = new CCNGUIColorTo(duration, widget, true, to, to);
-		return colorTo;
+		return new CCNGUIColorTo(duration, widget, true, to, to);
 	}
 
 	public static CCNGUIColorTo Create(float duration, UIWidget widget, Color from, Color to)
 	{		
-		CCNGUIColorTo colorTo = new CCNGUIColorTo(duration, widget, false, from, to);
-		return colorTo;
+		return new CCNGUIColorTo(duration, widget, false, from, to);
 	}
 	
 	public override void startWithTarget(GameObject pTarget)

@@ -13,8 +13,7 @@ public class CCNGUISetAlpha : CCActionInstant
 	
 	public static CCNGUISetAlpha Create(UIWidget widget, float alpha)
 	{
-		CCNGUISetAlpha sa = new CCNGUISetAlpha(widget, alpha);
-		return sa;
+		return new CCNGUISetAlpha(widget, alpha);
 	}
 	
 	public override void update(float time)

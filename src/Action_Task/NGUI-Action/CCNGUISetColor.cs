@@ -13,8 +13,7 @@ public class CCNGUISetColor : CCActionInstant
 	
 	public static CCNGUISetColor Create(UIWidget widget, Color value)
 	{
-		CCNGUISetColor sc = new CCNGUISetColor(widget, value);
-		return sc;
+		return new CCNGUISetColor(widget, value);
 	}
 	
 	public override void update(float time)

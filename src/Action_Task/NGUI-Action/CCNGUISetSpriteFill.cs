@@ -13,8 +13,7 @@ public class CCNGUISetSpriteFill : CCActionInstant
 	
 	public static CCNGUISetSpriteFill Create(UISprite sprite, float fillAmount)
 	{
-		CCNGUISetSpriteFill spriteFill = new CCNGUISetSpriteFill(sprite, fillAmount);
-		return spriteFill;
+		return new CCNGUISetSpriteFill(sprite, fillAmount);
 	}
 	
 	public override void update(float time)

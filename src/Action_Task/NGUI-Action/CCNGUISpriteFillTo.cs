@@ -22,14 +22,12 @@ public class CCNGUISpriteFillTo : CCActionInterval
 	
 	public static CCNGUISpriteFillTo Create(float duration, UISprite sprite, float to)
 	{		
-		CCNGUISpriteFillTo fillTo = new CCNGUISpriteFillTo(duration, sprite, -1, to);
-		return fillTo;
+		return new CCNGUISpriteFillTo(duration, sprite, -1, to);
 	}
 	
 	public static CCNGUISpriteFillTo Create(float duration, UISprite sprite, float from, float to)
 	{		
-		CCNGUISpriteFillTo fillTo = new CCNGUISpriteFillTo(duration, sprite, from, to);
-		return fillTo;
+		return new CCNGUISpriteFillTo(duration, sprite, from, to);
 	}
 	
 	public override void startWithTarget(GameObject pTarget)

@@ -163,7 +163,7 @@ public class CCActionTween : CCActionInterval
 	public static CCActionTween Create(CCTask.Action actionData) {
 		return CCActionTween.Create(actionData.duration, actionData.target, 
                                     actionData.getString(1)[0],
-		                            (double)actionData.getFloat(2)[0], 
-                                    (double)actionData.getFloat(2)[1]);
+		                            actionData.getFloat(2)[0], 
+                                    actionData.getFloat(2)[1]);
 	}
 }

@@ -18,7 +18,7 @@ public class CCScaleBy : CCScaleTo
         return CCScaleBy.Create(null, duration, deltaScale);
     }
     
-    public new static CCScaleBy create(float duration, float deltaScaleX, float deltaScaleY, float deltaScaleZ)
+    public new static CCScaleBy Create(float duration, float deltaScaleX, float deltaScaleY, float deltaScaleZ)
     {
         return CCScaleBy.Create(null, duration, new Vector3(deltaScaleX, deltaScaleY, deltaScaleZ));
     }
@@ -33,7 +33,7 @@ public class CCScaleBy : CCScaleTo
         return new CCScaleBy(target, duration, deltaScale);
     }
     
-    public new static CCScaleBy create(GameObject target, float duration, float deltaScaleX, float deltaScaleY, float deltaScaleZ)
+    public new static CCScaleBy Create(GameObject target, float duration, float deltaScaleX, float deltaScaleY, float deltaScaleZ)
     {
         return new CCScaleBy(target, duration, new Vector3(deltaScaleX, deltaScaleY, deltaScaleZ));
     }

@@ -25,7 +25,7 @@ public class CCScaleTo : CCActionInterval
         return CCScaleTo.Create(null, duration, scale);
     }
     
-    public static CCScaleTo create(float duration, float scaleX, float scaleY, float scaleZ)
+    public static CCScaleTo Create(float duration, float scaleX, float scaleY, float scaleZ)
     {
         return CCScaleTo.Create(null, duration, new Vector3(scaleX, scaleY, scaleZ));
     }
@@ -40,7 +40,7 @@ public class CCScaleTo : CCActionInterval
         return new CCScaleTo(target, duration, scale);
     }
     
-    public static CCScaleTo create(GameObject target, float duration, float scaleX, float scaleY, float scaleZ)
+    public static CCScaleTo Create(GameObject target, float duration, float scaleX, float scaleY, float scaleZ)
     {
         return new CCScaleTo(target, duration, new Vector3(scaleX, scaleY, scaleZ));
     }

@@ -80,8 +80,7 @@ public class CCuGUIAlphaTo : CCActionInterval
 
 	public override void update(float time)
 	{
-		var currentAlpha = Mathf.Lerp(this.fromAlpha, this.toAlpha, time);
-        CCuGUI.SetAlpha(this.allGraphicTargets, currentAlpha);
+		CCuGUI.SetAlpha(this.allGraphicTargets, Mathf.Lerp(this.fromAlpha, this.toAlpha, time));
 	}
 
     #endregion Override Methods

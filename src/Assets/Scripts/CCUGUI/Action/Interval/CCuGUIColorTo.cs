@@ -81,8 +81,7 @@ public class CCuGUIColorTo : CCActionInterval
 
 	public override void update(float time)
 	{
-		Color currentColor = Color.Lerp(this.fromColor, this.toColor, time);
-        CCuGUI.SetColor(this.allGraphicTargets, currentColor);
+		CCuGUI.SetColor(this.allGraphicTargets, Color.Lerp(this.fromColor, this.toColor, time));
 	}
 
     #endregion Override Methods

@@ -74,8 +74,7 @@ public class CCuGUIImageFillTo : CCActionInterval
         if (imageTarget == null) {
             return;
         }
-        float currentFill = Mathf.Lerp(this.fromFill, this.toFill, time);
-        imageTarget.fillAmount = currentFill;
+        imageTarget.fillAmount = Mathf.Lerp(this.fromFill, this.toFill, time);
     }
 
     #endregion Override Methods
