@@ -126,7 +126,7 @@ public class GDialogueDynamicFont : GDialogue.Font
         obj.transform.localPosition = Vector3.zero;
         obj.transform.localEulerAngles = Vector3.zero;
         obj.transform.localScale = new Vector3(1, 1, 1);
-        TextMesh tm = (TextMesh)obj.GetComponent<TextMesh>();
+        TextMesh tm = obj.GetComponent<TextMesh>();
         tm.text = string.Empty;
         obj.SetActive(false);
         return tm;

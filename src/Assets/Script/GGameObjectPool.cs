@@ -168,7 +168,7 @@ public class GGameObjectPool
             return null;
         }
 
-        GameObject obj = (GameObject)GameObject.Instantiate(prefab);
+        GameObject obj = GameObject.Instantiate(prefab);
         obj.transform.SetParent(parent);
 
         switch (resetType)

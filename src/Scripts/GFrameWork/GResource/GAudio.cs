@@ -84,7 +84,7 @@ public class GAudio : MonoBehaviour
 		return false;
 	}
 	/// <summary>
-	/// Plaies the BGM.
+	/// Plays the BGM.
 	/// </summary>
 	/// <param name='key'>
 	/// Key.
@@ -100,7 +100,7 @@ public class GAudio : MonoBehaviour
 		_audio().bgmPlaying = key;
 	}
 	/// <summary>
-	/// Plaies the BGM.
+	/// Plays the BGM.
 	/// </summary>
 	/// <param name='key'>
 	/// Key.
@@ -138,7 +138,7 @@ public class GAudio : MonoBehaviour
 		}
 	}
 	/// <summary>
-	/// Plaies the SF.
+	/// Plays the SF.
 	/// </summary>
 	/// <param name='key'>
 	/// Key.
@@ -157,7 +157,7 @@ public class GAudio : MonoBehaviour
 		source.Play();
 	}
 	/// <summary>
-	/// Plaies the SF.
+	/// Plays the SF.
 	/// </summary>
 	/// <param name='clip'>
 	/// Clip.
@@ -170,7 +170,7 @@ public class GAudio : MonoBehaviour
 		source.Play();
 	}
 	/// <summary>
-	/// Plaies the SF.
+	/// Plays the SF.
 	/// </summary>
 	/// <param name='key'>
 	/// Key.

@@ -526,7 +526,7 @@ public class GTouchScroll : GTouch
 	}
 
 	/// <summary>
-	/// get sliing distance
+	/// get sliding distance
 	/// </summary>
 	public Vector3 getSlideRange(bool local = true)
 	{

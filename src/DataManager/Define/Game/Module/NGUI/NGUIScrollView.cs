@@ -313,7 +313,7 @@ public class NGUIScrollView : MonoBehaviour
 
         public GMenuList.IVisualItem cloneItem()
         {
-            GameObject cloneObj = (GameObject)GameObject.Instantiate(gameObject);
+            GameObject cloneObj = GameObject.Instantiate(gameObject);
             cloneObj.transform.parent = transform.parent;
             cloneObj.transform.localScale = transform.localScale;
             cloneObj.transform.localPosition = transform.localPosition;

@@ -232,7 +232,7 @@ public class GScrollView : MonoBehaviour {
 				item = this.itemPool[i];
 			}
 			else{
-				GameObject obj = (GameObject)GameObject.Instantiate( this.prototypeItem.gameObject );
+				GameObject obj = GameObject.Instantiate( this.prototypeItem.gameObject );
 				obj.transform.SetParent( this.prototypeItem.transform.parent );
 				obj.transform.localScale = this.prototypeItem.transform.localScale;
 				obj.transform.localEulerAngles = this.prototypeItem.transform.localEulerAngles;

@@ -75,7 +75,7 @@ public class GDialogue : MonoBehaviour {
 	private EditLineText[] editTexts;
 	private int typingTextIndex;
 	private int typingLineIndex;
-	private float typingTimeCout;
+	private float typingTimeCount;
 	private bool isInitFont;
 	private float textAlpha = 1f;
 	
@@ -134,7 +134,7 @@ public class GDialogue : MonoBehaviour {
 	public void refresh() {
 		typingTextIndex = 0;
 		typingLineIndex = 0;
-		typingTimeCout = 0;
+		typingTimeCount = 0;
 		updateText();
 	}
 	
@@ -170,9 +170,9 @@ public class GDialogue : MonoBehaviour {
 		}
 		float deltaTime = Time.deltaTime;
 		if(useTyping) {
-			typingTimeCout += deltaTime;
-			if(typingTimeCout >= typeTimePerWord) {
-				typingTimeCout = 0;
+			typingTimeCount += deltaTime;
+			if(typingTimeCount >= typeTimePerWord) {
+				typingTimeCount = 0;
 				if(typingLineIndex < editTexts.Length) {
 					typingTextIndex++;
 					if(typingTextIndex >= editTexts[typingLineIndex].textLength) {
@@ -369,18 +369,18 @@ public class GDialogue : MonoBehaviour {
 		}
 		string[] dialogueBlock = splitString(breakTag, dialogueText);
 		
-		ArrayList EditLineTexts = new ArrayList();
+		ArrayList editLineTexts = new ArrayList();
 		for (int i = 0; i < dialogueBlock.Length; i++) {
 			EditLineText text = parseKeyWord(dialogueBlock[i]);
 			EditLineText[] blockTexts = breakTextByWidth(text);
 			for (int j = 0; j < blockTexts.Length; j++) {
-				EditLineTexts.Add(blockTexts[j]);
+				editLineTexts.Add(blockTexts[j]);
 			}
 		}
 		
-		editTexts = new EditLineText[EditLineTexts.Count];
+		editTexts = new EditLineText[editLineTexts.Count];
 		for (int i = 0; i < editTexts.Length; i++) {
-			editTexts[i] = (EditLineText)EditLineTexts[i];
+			editTexts[i] = (EditLineText)editLineTexts[i];
 		}
 	}
 	private EditLineText[] breakTextByWidth(EditLineText lineText) {
@@ -397,32 +397,32 @@ public class GDialogue : MonoBehaviour {
 			   || charac == '.' || charac == '?' || charac == '!' || charac == ':' || charac == ';') {
 				string str = text.Substring(lastIndex, i - lastIndex);
 				float strWidth = dialogueFont.getStringWidth(str);
-				string cry = charac.ToString();
-				float cryWidth = dialogueFont.getStringWidth(cry);
+				string charText = charac.ToString();
+				float charTextWidth = dialogueFont.getStringWidth(charText);
 				
 				if(lastWidth + strWidth > dialogueSize.x) {
 					breakPoints.Add(lastIndex - 1);
 					buffer.Remove(0, buffer.Length);
-					lastWidth = strWidth + cryWidth;
-					buffer.Append(str + cry);
-				} else if(lastWidth + strWidth + cryWidth > dialogueSize.x) {
+					lastWidth = strWidth + charTextWidth;
+					buffer.Append(str + charText);
+				} else if(lastWidth + strWidth + charTextWidth > dialogueSize.x) {
 					if(charac >= 256) {
 						lastWidth += strWidth;
 						buffer.Append(str);
 						
 						breakPoints.Add(i - 1);
 						buffer.Remove(0, buffer.Length);
-						lastWidth = cryWidth;
-						buffer.Append(cry);
+						lastWidth = charTextWidth;
+						buffer.Append(charText);
 					} else {
 						breakPoints.Add(lastIndex - 1);
 						buffer.Remove(0, buffer.Length);
-						lastWidth = strWidth + cryWidth;
-						buffer.Append(str + cry);
+						lastWidth = strWidth + charTextWidth;
+						buffer.Append(str + charText);
 					}
 				} else {
-					lastWidth += strWidth + cryWidth;
-					buffer.Append(str + cry);
+					lastWidth += strWidth + charTextWidth;
+					buffer.Append(str + charText);
 				}
 				
 				lastIndex = i + 1;

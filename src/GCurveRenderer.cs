@@ -95,7 +95,7 @@ public class GCurveRenderer : MonoBehaviour {
 
 			if(i > 0) {
 				for (int j = 0; j < nodes[i].connectPointNumber; j++) {
-					float t = (float)(j + 1) / (float)(nodes[i].connectPointNumber + 1);
+					float t = (float)(j + 1) / (nodes[i].connectPointNumber + 1);
 					Vector2 dis = left - lastLeftPoint;
 					Vector2 curve = new Vector2(lastLeftPoint.x + dis.x * nodes[i].controlPoint.x, lastLeftPoint.y + dis.y * nodes[i].controlPoint.y);
 					Vector3 leftPoint = bezier(lastLeftPoint, left, curve, t);
