@@ -571,7 +571,7 @@ public class MonoBattle : MonoBehaviour {
 				for(int i = 0; i < monsters.Count; ++i){
 					GTouch touch = monsters[i].character.charaTouch;
 					if(touch != null && monsters[i].CurrentHP >= 1.0f){
-						if(touch.getState() == 1){
+						if(touch.getState() == GTouch.TOUCH_PRESS){
 							if(!isSelectLimit || monsters[i].hasBuff("invincible")){
 								if(aimSelectChara != monsters[i].character){
 									aimSelectPlay = false;
@@ -960,7 +960,7 @@ public class MonoBattle : MonoBehaviour {
 							yield return StartCoroutine(roleAddBuff(atk, supportBuff, string.Empty, true));
 						}
 						supportBuff.value_01 += spellData.value_01 * GameSystem.GetSetting("ACT_TIME");
-						battleField.playEffect(7, target.character.getEffectWorld(), CCCallFunc.Create(base.gameObject, "setState", battleState));
+						battleField.playEffect(MonoBattleField.EFFECT_POWER, target.character.getEffectWorld(), CCCallFunc.Create(base.gameObject, "setState", battleState));
 						battleState = STATE_ANIMATING;
 						while(battleState == STATE_ANIMATING){ yield return null; }
 						target.setAct(target.getAct() + spellData.value_01);
@@ -994,7 +994,7 @@ public class MonoBattle : MonoBehaviour {
 						}
 						buff.value_01 = spellData.value_01;
 						buff.value_02 = spellData.value_02;
-						battleField.playEffect(7, target.character.getEffectWorld(), CCCallFunc.Create(base.gameObject, "setState", battleState));
+						battleField.playEffect(MonoBattleField.EFFECT_POWER, target.character.getEffectWorld(), CCCallFunc.Create(base.gameObject, "setState", battleState));
 						battleState = STATE_ANIMATING;
 						while(battleState == STATE_ANIMATING){ yield return null; }
 					}
@@ -1054,7 +1054,7 @@ public class MonoBattle : MonoBehaviour {
 						buff.caster = atk;
 						buff.value_01 = spellData.value_01;
 						buff.value_02 = spellData.value_02;
-						battleField.playEffect(7, target.character.getEffectWorld(), CCCallFunc.Create(base.gameObject, "setState", battleState));
+						battleField.playEffect(MonoBattleField.EFFECT_POWER, target.character.getEffectWorld(), CCCallFunc.Create(base.gameObject, "setState", battleState));
 						battleState = STATE_ANIMATING;
 						while(battleState == STATE_ANIMATING){ yield return null; }
 					}
@@ -1557,9 +1557,9 @@ public class MonoBattle : MonoBehaviour {
 			hit.CurrentHP -= damage;
 			battleField.follower.Shake(0.1f, 0.1f);
 			Vector3 position = worldCamera.transform.TransformPoint(new Vector3(0, 0, 0.5f));
-			battleUI.playTextEffect(0.1f, damage.ToString(), isWeakElement? 1 : 0, position);
-			battleUI.playScreenEffect(0, 0.2f, 2);
-			battleField.playEffect(5, position, CCCallFunc.Create(base.gameObject, "setState", battleState));
+			battleUI.playTextEffect(0.1f, damage.ToString(), isWeakElement? MonoBattleUI.EFFECT_TEXT_WEAK : MonoBattleUI.EFFECT_TEXT_NORMAL, position);
+			battleUI.playScreenEffect(MonoBattleUI.EFFECT_WARNING, 0.2f, 2);
+			battleField.playEffect(MonoBattleField.EFFECT_HIT, position, CCCallFunc.Create(base.gameObject, "setState", battleState));
 			battleState = STATE_ANIMATING;
 			while(battleState == STATE_ANIMATING){ yield return null; }
 			yield return StartCoroutine(onRoleDamaged04(atk, hit, damage, callCount));
@@ -1771,7 +1771,7 @@ public class MonoBattle : MonoBehaviour {
 		if(atk != null && atk.hasBuff("slow")){
 			yield return StartCoroutine(roleCastBuff(atk, "slow"));
 			for(int i = 0; i < hits.Length; ++i){
-				battleField.playEffect(8, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
+				battleField.playEffect(MonoBattleField.EFFECT_SPELL, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
 			}
 			battleState = STATE_ANIMATING;
 			while(battleState == STATE_ANIMATING){ yield return null; }
@@ -1804,7 +1804,7 @@ public class MonoBattle : MonoBehaviour {
 		if(atk != null && atk.hasBuff("freeze")){
 			yield return StartCoroutine(roleCastBuff(atk, "freeze"));
 			for(int i = 0; i < hits.Length; ++i){
-				battleField.playEffect(8, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
+				battleField.playEffect(MonoBattleField.EFFECT_SPELL, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
 			}
 			battleState = STATE_ANIMATING;
 			while(battleState == STATE_ANIMATING){ yield return null; }
@@ -1826,7 +1826,7 @@ public class MonoBattle : MonoBehaviour {
 		if(atk != null && atk.hasBuff("break")){
 			yield return StartCoroutine(roleCastBuff(atk, "break"));
 			for(int i = 0; i < hits.Length; ++i){
-				battleField.playEffect(8, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
+				battleField.playEffect(MonoBattleField.EFFECT_SPELL, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
 			}
 			battleState = STATE_ANIMATING;
 			while(battleState == STATE_ANIMATING){ yield return null; }
@@ -1849,7 +1849,7 @@ public class MonoBattle : MonoBehaviour {
 		if(atk != null && atk.hasBuff("burning")){
 			yield return StartCoroutine(roleCastBuff(atk, "burning"));
 			for(int i = 0; i < hits.Length; ++i){
-				battleField.playEffect(8, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
+				battleField.playEffect(MonoBattleField.EFFECT_SPELL, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
 			}
 			battleState = STATE_ANIMATING;
 			while(battleState == STATE_ANIMATING){ yield return null; }
@@ -1873,7 +1873,7 @@ public class MonoBattle : MonoBehaviour {
 		if(atk != null && atk.hasBuff("criticle") && atk.hasTalent("criticle")){
 			yield return StartCoroutine(roleCastBuff(atk, "criticle"));
 			for(int i = 0; i < hits.Length; ++i){
-				battleField.playEffect(8, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
+				battleField.playEffect(MonoBattleField.EFFECT_SPELL, hits[i].character.getEffectWorld(), (i == hits.Length - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
 			}
 			battleState = STATE_ANIMATING;
 			while(battleState == STATE_ANIMATING){ yield return null; }
@@ -1927,14 +1927,14 @@ public class MonoBattle : MonoBehaviour {
 				continue;
 			}
 
-			int effect = 6;
+			int effect = MonoBattleField.EFFECT_HEAL;
 			if(targets[i] == player){
 				effectPositions[i] = worldCamera.transform.TransformPoint(new Vector3(0, 0, 1));
-				battleUI.playScreenEffect(1, 1.0f, 2);
+				battleUI.playScreenEffect(MonoBattleUI.EFFECT_HEALING, 1.0f, 2);
 			}
 			else if(targets[i].CurrentHP < 1.0f){
 				effectPositions[i] = targets[i].character.getEffectWorld();
-				effect = 9;
+				effect = MonoBattleField.EFFECT_REVIVE;
 			}
 			else{
 				effectPositions[i] = targets[i].character.getEffectWorld();
@@ -1951,7 +1951,7 @@ public class MonoBattle : MonoBehaviour {
 					continue;
 				}
 				healings[i] *= healingRates[i];
-				battleUI.playTextEffect(0.0f, ((int)healings[i]).ToString(), 2, effectPositions[i]);
+				battleUI.playTextEffect(0.0f, ((int)healings[i]).ToString(), MonoBattleUI.EFFECT_TEXT_HEAL, effectPositions[i]);
 				targets[i].CurrentHP += healings[i];
 			}
 			while(battleState == STATE_ANIMATING){ yield return null; }
@@ -1998,27 +1998,27 @@ public class MonoBattle : MonoBehaviour {
 		for(int i = 0; i < targets.Length; ++i){
 			targets[i].character.ChangeAction("Hit", 1);
 			Vector3 position = targets[i].character.getEffectWorld();
-			battleUI.playTextEffect(0.1f, ((int)damages[i]).ToString(), GameSystem.IsWeakElement(atkElement, targets[i].elementHit)? 1 : 0, position);
+			battleUI.playTextEffect(0.1f, ((int)damages[i]).ToString(), GameSystem.IsWeakElement(atkElement, targets[i].elementHit)? MonoBattleUI.EFFECT_TEXT_WEAK : MonoBattleUI.EFFECT_TEXT_NORMAL, position);
 
 			if(atkElement == Element.Void){
-				battleField.playEffect(0, position, (i == targets.Length - 1)? callback : null);
+				battleField.playEffect(MonoBattleField.EFFECT_ATK_VOID, position, (i == targets.Length - 1)? callback : null);
 			}
 			else{
 				bool onceCall = true;
 				if(GameSystem.ContainsElement(atkElement, Element.Earth)){
-					battleField.playEffect(1, new Vector3(position.x, 10, position.z), (i == targets.Length - 1 && onceCall)? callback : null);
+					battleField.playEffect(MonoBattleField.EFFECT_ATK_EARTH, new Vector3(position.x, 10, position.z), (i == targets.Length - 1 && onceCall)? callback : null);
 					onceCall = false;
 				}
 				if(GameSystem.ContainsElement(atkElement, Element.Water)){
-					battleField.playEffect(2, targets[i].character.transform.position, (i == targets.Length - 1 && onceCall)? callback : null);
+					battleField.playEffect(MonoBattleField.EFFECT_ATK_WATER, targets[i].character.transform.position, (i == targets.Length - 1 && onceCall)? callback : null);
 					onceCall = false;
 				}
 				if(GameSystem.ContainsElement(atkElement, Element.Fire)){
-					battleField.playEffect(3, position, (i == targets.Length - 1 && onceCall)? callback : null);
+					battleField.playEffect(MonoBattleField.EFFECT_ATK_FIRE, position, (i == targets.Length - 1 && onceCall)? callback : null);
 					onceCall = false;
 				}
 				if(GameSystem.ContainsElement(atkElement, Element.Wind)){
-					battleField.playEffect(4, targets[i].character.transform.position, (i == targets.Length - 1 && onceCall)? callback : null);
+					battleField.playEffect(MonoBattleField.EFFECT_ATK_WIND, targets[i].character.transform.position, (i == targets.Length - 1 && onceCall)? callback : null);
 					onceCall = false;
 				}
 			}
@@ -2083,7 +2083,7 @@ public class MonoBattle : MonoBehaviour {
 					yield return StartCoroutine(roleAddBuff(target, buff, string.Empty, true));
 				}
 				buff.value_01 += hit.getSpell("signal").value_01 * hit.Attack;
-				battleField.playEffect(7, target.character.getEffectWorld(), CCCallFunc.Create(base.gameObject, "setState", battleState));
+				battleField.playEffect(MonoBattleField.EFFECT_POWER, target.character.getEffectWorld(), CCCallFunc.Create(base.gameObject, "setState", battleState));
 				battleState = STATE_ANIMATING;
 				while(battleState == STATE_ANIMATING){ yield return null; }
 			}
@@ -2115,7 +2115,7 @@ public class MonoBattle : MonoBehaviour {
 					buff.value_01 = hit.getSpell("warcry").value_02 * hit.Speed;
 					buff.value_02 = hit.getSpell("warcry").value_03;
 					targets[i].setAct(targets[i].getAct() + hit.getSpell("warcry").value_01);
-					battleField.playEffect(7, targets[i].character.getEffectWorld(), (i == targets.Count - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
+					battleField.playEffect(MonoBattleField.EFFECT_POWER, targets[i].character.getEffectWorld(), (i == targets.Count - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
 				}
 				battleState = STATE_ANIMATING;
 				while(battleState == STATE_ANIMATING){ yield return null; }
@@ -2147,7 +2147,7 @@ public class MonoBattle : MonoBehaviour {
 					}
 					buff.turns = (int)hit.getSpell("protect").value_02;
 					buff.value_01 += hit.getSpell("protect").value_01 * hit.Defence;
-					battleField.playEffect(7, targets[i].character.getEffectWorld(), (i == targets.Count - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
+					battleField.playEffect(MonoBattleField.EFFECT_POWER, targets[i].character.getEffectWorld(), (i == targets.Count - 1)? CCCallFunc.Create(base.gameObject, "setState", battleState) : null);
 				}
 				battleState = STATE_ANIMATING;
 				while(battleState == STATE_ANIMATING){ yield return null; }
@@ -2213,12 +2213,12 @@ public class MonoBattle : MonoBehaviour {
 			int effect = 0;
 			Vector3 position = Vector3.zero;
 			if(isPositive){
-				effect = 7;
+				effect = MonoBattleField.EFFECT_POWER;
 				position = role.character.getEffectWorld();
 			}
 			else{
-				battleUI.playScreenEffect(0, 0.2f, 2);
-				effect = 8;
+				battleUI.playScreenEffect(MonoBattleUI.EFFECT_WARNING, 0.2f, 2);
+				effect = MonoBattleField.EFFECT_SPELL;
 				position = worldCamera.transform.TransformPoint(new Vector3(0, 0, 1.8f));
 			}
 			

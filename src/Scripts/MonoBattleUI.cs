@@ -75,7 +75,7 @@ public class MonoBattleUI : MonoBehaviour {
 	public UILabel tutorialSkillLabel;
 	public UILabel tutorialMonsterLabel;
 
-	// CHRACTER INFO
+	// CHARACTER INFO
 	private List<MonoCharacterInfo> characterInfoList;
 	// DAMAGE, EFFECT
 	private GGameObjectPool normalPool;
@@ -111,7 +111,7 @@ public class MonoBattleUI : MonoBehaviour {
 		}
 		MonoCharacterInfo info;
 		if(characterInfoList.Count > 0) {
-			GameObject infoObj = GameObject.Instantiate(characterInfoPrototype.gameObject) as GameObject;
+			GameObject infoObj = GameObject.Instantiate(characterInfoPrototype.gameObject);
 			infoObj.transform.SetParent(characterInfoPrototype.transform.parent);
 			infoObj.transform.localScale = characterInfoPrototype.transform.localScale;
 			info = infoObj.GetComponent<MonoCharacterInfo>();
@@ -314,7 +314,7 @@ public class MonoBattleUI : MonoBehaviour {
 		List<GameObject> buffList = buffEffectPool.getUsingObjs();
 		if(buffList.Count > 0) {
 			for(int i = 0; i < buffList.Count; i++) {
-				MonoBuffItem buffItem = buffList[i].GetComponent<MonoBuffItem>() as MonoBuffItem;
+				MonoBuffItem buffItem = buffList[i].GetComponent<MonoBuffItem>();
 				CCActionInterval act = CCSequence.Create(
 					CCNGUIAlphaTo.Create(0.4f, buffItem.buffWidget, 1, 0),
 					CCCallFunc.Create(this.gameObject, "recycleBuffItem", buffItem.gameObject)
@@ -407,7 +407,7 @@ public class MonoBattleUI : MonoBehaviour {
 					), 
 					CCDelayTime.Create(0.5f),
 					CCNGUIAlphaTo.Create(0.2f, label, 1f, 0f),
-					CCCallFunc.Create(gameObject, "recyleEffect", new object[] {label, effect})
+					CCCallFunc.Create(gameObject, "recycleEffect", new object[] {label, effect})
 				)
 			);
 			break;
@@ -425,7 +425,7 @@ public class MonoBattleUI : MonoBehaviour {
 							CCNGUIAlphaTo.Create(time2 * 0.2f, label, 1, 0)
 						)
 					),					
-					CCCallFunc.Create(gameObject, "recyleEffect", new object[] {label, effect})
+					CCCallFunc.Create(gameObject, "recycleEffect", new object[] {label, effect})
 				)
 			);
 			break;
@@ -450,14 +450,14 @@ public class MonoBattleUI : MonoBehaviour {
 						CCNGUIAlphaTo.Create(0.2f, label, 1, 0),
 						CCScaleTo.Create(label.gameObject, 0.2f, new Vector3(3, 3, 1))
 					),
-					CCCallFunc.Create(gameObject, "recyleEffect", new object[] {label, effect})
+					CCCallFunc.Create(gameObject, "recycleEffect", new object[] {label, effect})
 				)
 			);
 
 			break;
 		}
 	}
-	private void recyleEffect(object[] param) {
+	private void recycleEffect(object[] param) {
 		UILabel effect = (UILabel)param[0];
 		int type = (int)param[1];
 		switch(type) {
@@ -694,7 +694,7 @@ public class MonoBattleUI : MonoBehaviour {
 		int totalNeedExp = GameSystem.GetNextAllExp(lv) - currentAllExp;
 		int currentExp = totalExp - currentAllExp;
 		lvExpValueLabel.text = totalNeedExp <= 0? "[FF0000]Max[-]" : currentExp + "/" + totalNeedExp;
-		lvExpLineSprite.fillAmount = totalNeedExp <= 0? 1 : (float)currentExp / (float)totalNeedExp;
+		lvExpLineSprite.fillAmount = totalNeedExp <= 0? 1 : (float)currentExp / totalNeedExp;
 	}
 	private void playLevelUp() {
 		CocosAction.StopAllActions(lvupRootWidget.gameObject);
@@ -832,12 +832,12 @@ public class MonoBattleUI : MonoBehaviour {
 		actPercentLabel.text = (int)(player.getAct() * 100) + "%";
 		actValueSprite.fillAmount = player.getAct();
 
-		if(resultState == RESULT_TOUCH_DETECT && resultTouch.getState() == 1) {
+		if(resultState == RESULT_TOUCH_DETECT && resultTouch.getState() == GTouch.TOUCH_PRESS) {
 			resultState = RESULT_ANIMATING;
 			MonoBattle.Battle.exitBattle();
 		}
 
-		if(isTutorialTouch && tutorialTouch.getState() == 1) {
+		if(isTutorialTouch && tutorialTouch.getState() == GTouch.TOUCH_PRESS) {
 			CocosAction.StopAllActions(tutorialRootWidget.gameObject);
 			isTutorialTouch = false;
 			CocosAction.RunAction(tutorialRootWidget.gameObject, 

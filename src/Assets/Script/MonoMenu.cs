@@ -219,7 +219,7 @@ public class MonoMenu : MonoBehaviour {
         switch (menuState)
         {
             case STATE_TUTORIAL:
-                if(tutorialTouch.getState() == 1) {
+                if(tutorialTouch.getState() == GTouch.TOUCH_PRESS) {
                     menuState = STATE_ANIMATING;
                     CocosAction.RunAction(tutorialRootWidget.gameObject,
                         CCSequence.Create(
@@ -241,7 +241,7 @@ public class MonoMenu : MonoBehaviour {
                 }
                 for (int i = 0; i < functionItems.Length; i++)
                 {
-                    if (functionItems[i].itemTouch.getState() == 1 && !functionItems[i].itemFocusObj.activeSelf && !isAnimating &&
+                    if (functionItems[i].itemTouch.getState() == GTouch.TOUCH_PRESS && !functionItems[i].itemFocusObj.activeSelf && !isAnimating &&
                         !(i == 1 && GameSystem.CurrentData.totalTalent <= 0))
                     {
                         for (int j = 0; j < functionItems.Length; j++) {

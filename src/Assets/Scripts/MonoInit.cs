@@ -151,7 +151,7 @@ public class MonoInit : MonoBehaviour {
 			{
 				if( GameSystem.Sys().isAlreadyLogin == false )
 				{
-					syncronizeData();
+					synchronizeData();
 				}
 				else
 				{
@@ -168,7 +168,7 @@ public class MonoInit : MonoBehaviour {
 		});
 	}
 
-	void syncronizeData()
+	void synchronizeData()
 	{
 		syncronizingLabel.gameObject.SetActive( true );
 		syncronizingLabel.text = GameSystem.GetText("TEXT_SYNCRONIZING");

@@ -153,20 +153,20 @@ public class MonoCommandWindow : MonoBehaviour {
 
             switch (item.spellState)
             {
-                case 1:
+                case MonoCommandItem.SPELL_SELECTED:
                     spells.Insert(0, item);
                     break;
 
-                case 0:
+                case MonoCommandItem.SPELL_USABLE:
                     int j = 0;
-                    while (j < spells.Count && spells[j].spellState == 1)
+                    while (j < spells.Count && spells[j].spellState == MonoCommandItem.SPELL_SELECTED)
                     {
                         j++;
                     }
                     spells.Insert(j, item);
                     break;
 
-                case 2:
+                case MonoCommandItem.SPELL_DISABLE:
                     spells.Add(item);
                     break;
             }
@@ -193,7 +193,7 @@ public class MonoCommandWindow : MonoBehaviour {
         }
         for (int i = 0; i < spellWindowItems.Count; i++)
         {
-            if (btnObj == spellWindowItems[i].btnSelectObj && spellWindowItems[i].spellItem.spellState != 2)
+            if (btnObj == spellWindowItems[i].btnSelectObj && spellWindowItems[i].spellItem.spellState != MonoCommandItem.SPELL_DISABLE)
             {
                 MonoCubeManager.Manager.selectSpell(spellWindowItems[i].spellItem.spell.key);
                 break;

@@ -94,7 +94,7 @@ public class MonoHome : MonoBehaviour
 			if(ti == 0) selectItems[ti] = selectItemPrototype;
 			else
 			{
-				GameObject go = Instantiate(selectItemPrototype.gameObject) as GameObject;
+				GameObject go = Instantiate(selectItemPrototype.gameObject);
 				go.transform.SetParent(selectItemPrototype.transform.parent);
 				go.transform.localScale = selectItemPrototype.transform.localScale;
 				selectItems[ti] = go.GetComponent<MonoMenuItem>();
@@ -117,7 +117,7 @@ public class MonoHome : MonoBehaviour
 			if(ti == 0) saveDataItems[ti] = saveDataItemPrototype;
 			else
 			{
-				GameObject go = Instantiate(saveDataItemPrototype.gameObject) as GameObject;
+				GameObject go = Instantiate(saveDataItemPrototype.gameObject);
 				go.transform.SetParent(saveDataItemPrototype.transform.parent);
 				go.transform.localScale = saveDataItemPrototype.transform.localScale;
 				saveDataItems[ti] = go.GetComponent<MonoSaveDataItem>();
@@ -485,12 +485,12 @@ public class MonoHome : MonoBehaviour
 			setVolumeValue(optionSoundVolume, optionSoundVolumeLabel, optionSoundVolume.position);
 			GAudio.SetBGMVolume(optionMusicVolume.position);
 			GAudio.SetSFXVolume(optionSoundVolume.position);
-			if(optionSoundTouch.getState() == 1 || optionSoundTouch.getState() == 2)
+			if(optionSoundTouch.getState() == GTouch.TOUCH_PRESS || optionSoundTouch.getState() == GTouch.TOUCH_DRAG)
 			{
 				GAudio.PlaySFX("SFX/cursor10", 1);
 			}
 			
-			if(optionLoginHintTouch.getState() == 1)
+			if(optionLoginHintTouch.getState() == GTouch.TOUCH_PRESS)
 			{
 				GameSystem.Sys().loginDontHintFlag = !GameSystem.Sys().loginDontHintFlag;
 				optionLoginHintCheckObj.SetActive(GameSystem.Sys().loginDontHintFlag);

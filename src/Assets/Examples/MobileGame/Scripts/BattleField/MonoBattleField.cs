@@ -38,7 +38,7 @@ public class MonoBattleField : MonoBehaviour
         monster.transform.SetParent(transform);
     }
 
-    public void reomveMonster(MonoCharacter monster)
+    public void removeMonster(MonoCharacter monster)
     {
         monsters.Remove(monster);
     }
@@ -199,7 +199,7 @@ public class MonoBattleField : MonoBehaviour
         }
     }
 
-    private Vector3 FiledCenter
+    private Vector3 FieldCenter
     {
         get { return new Vector3(fieldRange.x * 0.5f, 0, fieldRange.y * 0.5f); }
     }

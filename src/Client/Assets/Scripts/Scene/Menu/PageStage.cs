@@ -55,7 +55,7 @@ public class PageStage : PageLevel
 			}
 			else
 			{
-				GameObject item = GameObject.Instantiate(mainItemPrototype.gameObject) as GameObject;
+				GameObject item = GameObject.Instantiate(mainItemPrototype.gameObject);
 				item.transform.SetParent(mainItemPrototype.transform.parent);
 				item.transform.localScale = mainItemPrototype.transform.localScale;
 				mainStageItems[i] = item.GetComponent<MonoMenuItem>();
@@ -347,7 +347,7 @@ public class PageStage : PageLevel
 
 		if(this.stagePage == PAGE_MAIN || this.stagePage == PAGE_SUB)
 		{
-			if(this.difficultyTouch.getState() == 1)
+			if(this.difficultyTouch.getState() == GTouch.TOUCH_PRESS)
 			{
 				GAudio.PlaySFX("SFX/cursor3", false);
 				tempStagePage = stagePage;

@@ -45,7 +45,7 @@ public class PageSystem : PageLevel
 			}
 			else
 			{
-				GameObject item = GameObject.Instantiate(systemItemPrototype.gameObject) as GameObject;
+				GameObject item = GameObject.Instantiate(systemItemPrototype.gameObject);
 				item.transform.SetParent(systemItemPrototype.transform.parent);
 				item.transform.localScale = systemItemPrototype.transform.localScale;
 				this.systemItems[i] = item.GetComponent<MonoMenuItem>();
@@ -76,7 +76,7 @@ public class PageSystem : PageLevel
 			}
 			else
 			{
-				GameObject item = GameObject.Instantiate(saveDataItemPrototype.gameObject) as GameObject;
+				GameObject item = GameObject.Instantiate(saveDataItemPrototype.gameObject);
 				item.transform.SetParent(saveDataItemPrototype.transform.parent);
 				item.transform.localScale = saveDataItemPrototype.transform.localScale;
 				this.saveDataItems[i] = item.GetComponent<MonoSaveDataItem>();
