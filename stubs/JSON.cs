@@ -1,4 +1,4 @@
-// Stand-in for the JSON helper class the project used (MiniJSON-style JsonDecode/JsonEncode); the work is
+// Stand-in for the JSON helper class the project used (JSON.JsonDecode/JsonEncode); the work is
 // handed on to System.Text.Json. Decoding gives Hashtable, ArrayList, double, string, bool or null.
 using System.Collections;
 using System.Globalization;
