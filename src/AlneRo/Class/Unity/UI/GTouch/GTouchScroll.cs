@@ -347,8 +347,8 @@ public class GTouchScroll : GTouch
 				return;
 		}
 
-		bool isNowUse = (getState() == /*TouchStage.TouchStart*/1) ||
-						(getState() == /*TouchStage.TouchMoved*/2);
+		bool isNowUse = (getState() == TOUCH_PRESS) ||
+						(getState() == TOUCH_DRAG);
 
 		float tempFactor = 0.33f;
 		Rect touchRange = this.getTouchRange();

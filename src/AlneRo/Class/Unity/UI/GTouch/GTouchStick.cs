@@ -69,8 +69,8 @@ public class GTouchStick : GTouch
 		if (stickMode == Mode.Relative)
 		{
 			if (
-				getState() == /*TouchStage.TouchStart*/1 ||
-				getState() == /*TouchStage.PressStart*/5
+				getState() == TOUCH_PRESS ||
+				getState() == TOUCH_ENTER
 				)
 			{
 				stickOrigin = useCamera.ScreenToWorldPoint(getPointerInScreen(0)) - transform.position;
@@ -78,9 +78,9 @@ public class GTouchStick : GTouch
 		}
 
 		if (
-			getState() == /*TouchStage.TouchStart*/1 ||
-			getState() == /*TouchStage.TouchMoved*/2 ||
-			getState() == /*TouchStage.PressStart*/5
+			getState() == TOUCH_PRESS ||
+			getState() == TOUCH_DRAG ||
+			getState() == TOUCH_ENTER
 			)
 		{
 			stickRelative = useCamera.ScreenToWorldPoint(getPointerInScreen(0)) - transform.position;
