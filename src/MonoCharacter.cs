@@ -91,9 +91,9 @@ public class MonoCharacter : GRole
     {
         Vector2 direction = new Vector2(target.x - transform.localPosition.x, target.z - transform.localPosition.z);
         float angle = Vector2.Angle(Vector2.up, direction);
-        Vector3 Cross = Vector3.Cross(Vector2.up, direction);
+        Vector3 cross = Vector3.Cross(Vector2.up, direction);
 
-        if (Cross.z > 0) angle = 360 - angle;
+        if (cross.z > 0) angle = 360 - angle;
         return angle;
     }
 
